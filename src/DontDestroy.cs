@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class DontDestroy : MonoBehaviour 
+{
+	public bool despawnAll;
+	public bool reloading;
+	
+	Transform t;
+	
+	void Awake() 
+	{
+		t = transform;
+		// Survives scene loads, so pooled children persist across levels.
+		DontDestroyOnLoad(t);
+	}
+	
+	public void DespawnAllOb() 
+	{
+        foreach (Transform i in t) 
+		{
+			GameObject go = i.gameObject;
+			// Returns on the first "pp" child, leaving the remaining children as they are.
+			if (go.tag == "pp") {
+				PoolManager.Pools["LevelPool"].Despawn(i);
+				return;
+			}
+			
+			if (go.activeSelf) {
+				PoolManager.Pools["GameStuff"].Despawn(i);
+			}
+        }
+	}
+}
