@@ -155,7 +155,7 @@ public class Bomb: MonoBehaviour {
                 PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform,new Vector3(t.position.x,t.position.y,-3),Quaternion.Euler(0,0,Random.Range(0,360)));
                 Vector3 explosionPos = t.position;
                 Collider[] colliders = Physics.OverlapSphere(explosionPos,radius);
-                controlScript.ShakeCamera(1);
+                controlScript.StartCoroutine(controlScript.ShakeCamera(1));
                 foreach (Collider hit in colliders) {
                     if (!hit) {
                         continue;

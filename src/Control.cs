@@ -1152,7 +1152,7 @@ public class Control : MonoBehaviour
         Bomb bombS = b.gameObject.GetComponent<Bomb>();
         bombS.pScript = pScript;
 
-        pScript.ReleaseBomb();
+        pScript.StartCoroutine(pScript.ReleaseBomb());
     }
 
     /// <summary>

@@ -66,7 +66,7 @@ public class ExplosionSound : MonoBehaviour
 				col.GetComponent<Crates>().DestroyCrate(tag);
 			}
 			else if (col.tag == "20a") {
-				col.GetComponent<AddExplosionForce>().Blow();
+				col.GetComponent<AddExplosionForce>().StartCoroutine(col.GetComponent<AddExplosionForce>().Blow());
 			}
 			else if (col.tag == "24a") {
 				col.GetComponent<Tank>().FirstHit(true);
