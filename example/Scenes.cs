@@ -6,9 +6,12 @@ static partial class Scenes
 {
 	public static void Register()
 	{
+		Layers();
 		Host.RegisterScene("Splash", Splash);
 		Host.RegisterScene("Main Menu", MainMenu);
 		Host.RegisterScene("Level Selector", LevelSelector);
+		Host.RegisterScene("Level 1", Level1);
+		Host.RegisterScene("Level 2", Level2);
 		Host.RegisterScene("Rank", Rank);
 	}
 

@@ -153,6 +153,7 @@ public class Control : MonoBehaviour
 	//Other Scripts
 	public Airplane pScript;
 	public Loader lScript;
+	public HeavyBombController hScript;
 	
 	//Runtime transforms
 	private Transform planeTransform;
@@ -536,6 +537,12 @@ public class Control : MonoBehaviour
                     yVel = Mathf.Lerp(yVel, 2, 0.8f * Time.deltaTime);
                 }
 
+                // Once the heavy strikes are done, the level ends with the win screen.
+                if (hasUsedHeavy && !heavyBombsFiring)
+                {
+                    WinScreenF();
+                }
+
                 if (!autoLand)
                 {
                     if (!failed)
@@ -677,6 +684,21 @@ public class Control : MonoBehaviour
                             HitLandTrig();
                             autoLand = true;
                         }
+                    }
+                }
+                //Keys 1, 2, 3 - skyfire, thunderbuster, sheep barrage: one heavy strike a level
+                else if (Input.GetKeyDown(KeyCode.Alpha1) || Input.GetKeyDown(KeyCode.Alpha2) || Input.GetKeyDown(KeyCode.Alpha3))
+                {
+                    int strike = Input.GetKeyDown(KeyCode.Alpha1) ? 1 : (Input.GetKeyDown(KeyCode.Alpha2) ? 2 : 3);
+                    int[] remaining = { _skyfireRemaining, _thunderRemaining, _sheepRemaining };
+
+                    if (canClick && !hasUsedHeavy && !startLand && !autoLand && !noseDive && !isPaused && remaining[strike - 1] > 0)
+                    {
+                        hasUsedHeavy = true;
+                        heavyBombsFiring = true;
+                        pScript.HeavyBombSwitchOffColliders();
+                        StartCoroutine(HeavyBombLand());
+                        hScript.StartCoroutine(hScript.Fire(strike));
                     }
                 }
             }

@@ -177,6 +177,9 @@ public class Loader : MonoBehaviour
 		StartCoroutine( Closing() );
 
 		loading = true;
+		// A crash marks the reload on DontDestroy; the shutters show the retry text for that load.
+		reloading = dDestroy.reloading;
+		dDestroy.reloading = false;
 
 		if(cScript != null)
 			cScript.canClick = false;
