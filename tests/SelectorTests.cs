@@ -36,7 +36,7 @@ public class SelectorTests
 		for (int i = 0; i < 59; i++) run.Run("key:UpArrow", "wait:0.2");
 		Assert.True(Highlighted(1));
 		run.Run("key:Space", "wait:2");
-		Assert.Contains(run.Lines, l => l.Contains("Level 'Level 1'"));
+		Assert.Equal("Level 1", Application.loadedLevelName);
 	}
 
 	[Fact]
