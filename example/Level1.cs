@@ -1,8 +1,8 @@
 // What "Level 1" holds beyond the plane, ground and towers: pickups and a boost pad, the targets
 // and enemies, the heavy strikes and the store, and the scrolling backdrop. Below lane 4 the
 // ground from x -1.9 to 0.3 is clear of the plane's flight and landing, so it holds, left to
-// right: the flak, a pigeon, tower 1, the bridge with the zeppelin above, tower 2, a crate, the
-// oil drum, the tank, and a second pigeon; the air mine hangs above the strip's far end.
+// right: the flak, the bridge with a pigeon above, tower 1, bare ground, tower 2, a crate, the oil
+// drum, the tank, and a second pigeon; the zeppelin and the air mine hang over the strip's far end.
 using System.Collections.Generic;
 using ThinksquirrelSoftware.Thinkscroller;
 using UnityEngine;
@@ -57,7 +57,7 @@ static partial class Scenes
 
 		foreach (float x in new[] { -1.45f, 0.2f })
 		{
-			GameObject pigeon = Art.Obj("pigeon " + x, null, x, -0.75f, 0, "18a");
+			GameObject pigeon = Art.Obj("pigeon " + x, null, x, x < 0 ? -0.5f : -0.75f, 0, "18a");
 			pigeon.Add<AudioSource>();
 			pigeon.Add<AudioSource>();
 			pigeon.Box<CapsuleCollider>(0.2f, 0.3f);
@@ -76,7 +76,7 @@ static partial class Scenes
 			});
 		}
 
-		GameObject bridge = Art.Obj("bridge", null, -0.95f, -0.85f, 0, "26a");
+		GameObject bridge = Art.Obj("bridge", null, -1.45f, -0.85f, 0, "26a");
 		bridge.Add<Bridge>(b => b.scorePlus = kit.scorePlus);
 		for (int i = -1; i <= 1; i++)
 		{
@@ -85,7 +85,7 @@ static partial class Scenes
 			piece.Box<BoxCollider>(0.1f, 0.05f);
 			piece.Add<BridgeParts>();
 		}
-		GameObject zeppelin = Art.Obj("zeppelin", null, -0.95f, -0.6f, 0, "27a");
+		GameObject zeppelin = Art.Obj("zeppelin", null, 1.25f, -0.55f, 0, "27a");
 		zeppelin.Box<BoxCollider>(0.2f, 0.1f, true);
 		zeppelin.Add<Zeppelin>(z =>
 		{

@@ -296,8 +296,9 @@ static partial class Scenes
 		Art.Pool("MissilePool");
 		Art.Pool("TutorialPool");
 		Art.Obj("controller check").Add<ControllerDisconnect>().controllerGUI = Card("controllerCard").transform;
-		GameObject tutorialZone = Art.Obj("tutorial zone", null, 1.15f, -0.55f, 0, "7a");
-		tutorialZone.Box<BoxCollider>(0.3f, 0.2f, true);
+		// the tutorial's trigger sits in the quiet corner over lane 1 that nothing crosses by itself
+		GameObject tutorialZone = Art.Obj("tutorial zone", null, -1.45f, 0.92f, 0, "7a");
+		tutorialZone.Box<BoxCollider>(0.2f, 0.15f, true);
 		tutorialZone.Add<SpawnTutorialText>(s =>
 		{
 			s.tutPopup = Card("tutorialCard");
