@@ -2,7 +2,8 @@
 // and enemies, the heavy strikes and the store, and the scrolling backdrop. Below lane 4 the
 // ground from x -1.9 to 0.3 is clear of the plane's flight and landing, so it holds, left to
 // right: the flak, the bridge with a pigeon above, tower 1, bare ground, tower 2, a crate, the oil
-// drum, the tank, and a second pigeon; the zeppelin and the air mine hang over the strip's far end.
+// drum and a second pigeon. Over the strip's far end hang the zeppelin and the air mine, and the
+// tank sits dug into its end, low enough that the plane rolls over it and its shots pass below.
 using System.Collections.Generic;
 using ThinksquirrelSoftware.Thinkscroller;
 using UnityEngine;
@@ -14,7 +15,7 @@ static partial class Scenes
 		// parachutes: 1 gives 3 bombs, 2 a heavy bomb, 3 three missiles
 		for (int kind = 1; kind <= 3; kind++)
 		{
-			GameObject chute = Art.Obj("pickup " + kind, null, -1.3f + 0.7f * kind, 0.9f + 0.3f * kind, 0, "11a");
+			GameObject chute = Art.Obj("pickup " + kind, null, -1.3f + 0.7f * kind, 1.9f + 0.1f * kind, 0, "11a");
 			chute.Box<BoxCollider>(0.15f, 0.2f, true);
 			int k = kind;
 			chute.Add<Pickup>(p =>
@@ -55,7 +56,7 @@ static partial class Scenes
 			f.ready = Art.Clip("ready", 0.4f);
 		});
 
-		foreach (float x in new[] { -1.45f, 0.2f })
+		foreach (float x in new[] { -1.53f, 0.2f })
 		{
 			GameObject pigeon = Art.Obj("pigeon " + x, null, x, x < 0 ? -0.5f : -0.75f, 0, "18a");
 			pigeon.Add<AudioSource>();
@@ -94,7 +95,7 @@ static partial class Scenes
 			z.speed = 0.003f;
 		});
 
-		foreach (float x in new[] { -0.42f, 1.95f })
+		foreach (float x in new[] { -0.22f, 1.95f })
 		{
 			GameObject crate = Art.Obj("crate " + x, null, x, -0.85f, 0, "16a");
 			crate.Add<Rigidbody>();
@@ -107,7 +108,7 @@ static partial class Scenes
 			});
 		}
 
-		GameObject drum = Art.Obj("oil drum", null, -0.28f, -0.85f, 0, "20a");
+		GameObject drum = Art.Obj("oil drum", null, -0.08f, -0.85f, 0, "20a");
 		drum.Box<BoxCollider>(0.08f, 0.1f, true);
 		Art.Sprite("drum flame", drum.transform).gameObject.Add<tk2dSpriteAnimator>();
 		drum.Add<AddExplosionForce>(a =>
@@ -122,7 +123,7 @@ static partial class Scenes
 			a.scorePlus = kit.scorePlus;
 		});
 
-		GameObject tank = Art.Obj("tank", null, -0.12f, -0.85f, 0, "24a");
+		GameObject tank = Art.Obj("tank", null, 1.65f, -0.96f, 0, "24a");
 		tank.Box<BoxCollider>(0.15f, 0.1f, true);
 		tank.Add<AudioSource>();
 		tank.Add<tk2dSprite>();

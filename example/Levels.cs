@@ -268,7 +268,7 @@ static partial class Scenes
 			tile.Box<BoxCollider>(0.38f, 0.2f);
 			tile.Add<MeshRenderer>();
 			Art.Sprite("hole", tile.transform, 0, 0.05f);
-			Art.Obj("pit", tile.transform, 0, -0.2f, 0, "6a").Box<BoxCollider>(0.3f, 0.2f, true);
+			Art.Obj("pit", tile.transform, 0, -0.2f, 0, "6a").Box<BoxCollider>(0.34f, 0.2f, true);
 			Crater crater = tile.Add<Crater>(k =>
 			{
 				k.r1 = k.r2 = k.r3 = k.r4 = k.r5 = k.r6 = k.r7 = kit.rock;

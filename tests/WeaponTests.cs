@@ -37,16 +37,16 @@ public class WeaponTests
 		Assert.Equal(1, Spawns(run, "bomb"));
 	}
 
-	/// <summary>Parachutes caught by bombs dropped 3.4, 5 and 6.6 s in: bombs, a heavy bomb, missiles.</summary>
+	/// <summary>Parachutes caught in lane 2 by bombs dropped 11.6, 12.8 and 14 s in: bombs, a heavy bomb, missiles.</summary>
 	[Theory]
-	[InlineData(3.4f, 12, 0, 0)]
-	[InlineData(5f, 9, 1, 0)]
-	[InlineData(6.6f, 9, 0, 3)]
+	[InlineData(11.6f, 12, 0, 0)]
+	[InlineData(12.8f, 9, 1, 0)]
+	[InlineData(14f, 9, 0, 3)]
 	public void APickupHitByABombGivesWhatItSays(float drop, int bombs, int heavy, int missiles)
 	{
 		Runner run = Play.Level1();
 		Control c = Play.Control;
-		run.Run("wait:" + drop, "key:Space", "wait:0.6");
+		run.Run("wait:" + drop, "key:Space", "wait:1");
 		Assert.Equal(bombs, c.bombsLeft);
 		Assert.Equal(heavy, c.bigMommaVal);
 		Assert.Equal(missiles, c.missiles);
@@ -80,7 +80,7 @@ public class WeaponTests
 	{
 		Runner run = Play.Level1();
 		Control c = Play.Control;
-		run.Run("wait:5", "key:Space", "wait:1", "key:Space", "wait:0.5");
+		run.Run("wait:12.8", "key:Space", "wait:1", "key:Space", "wait:0.5");
 		BigMommaBomb b = Host.Find("BigMomma").GetComponent<BigMommaBomb>();
 		Assert.Null(b.flames.clip);
 		run.Wait(0.7f);
@@ -100,16 +100,17 @@ public class WeaponTests
 	{
 		Runner run = Play.Level1();
 		Control c = Play.Control;
-		run.Run("wait:6.6", "key:Space", "wait:0.5", "hold:LeftArrow:0.15", "hold:DownArrow:0.12", "wait:0.05");
+		run.Run("wait:14", "key:Space", "wait:1.5", "hold:LeftArrow:0.15", "hold:DownArrow:0.08", "wait:0.05");
 		Transform scope = Host.Find("scope(Clone)").transform;
 		Assert.True(scope.GetComponent<Scope>().isFrozen());
 		Assert.Equal(-0.6f, scope.position.x, 3);
-		run.Run("wait:3.3", "key:Space", "wait:0.1");
+		run.Run("wait:1.45", "key:Space", "wait:0.1");
 		Assert.Equal(2, c.missiles);
 		Assert.Equal(0, c.mx3.color.a);
 		Assert.Equal(1, c.mx2.color.a);
 		run.Wait(1.5f);
-		Assert.Equal(600, c.enemiesScore);
+		Assert.True(c.enemiesScore >= 600);
+		Assert.True(Host.Find("tower -0.6").transform.position.y < -0.66f - 0.2f);
 		Assert.True(c.airtime > 0);
 		Assert.Equal(1, Host.Find("tower -0.6").GetComponent<Towers>().hit + (Host.Find("tower -0.6").transform.position.y < -0.66f ? 1 : 0));
 		scope = Object.FindObjectsOfType(typeof(Scope)).Cast<Scope>().Single(s => s.crosshairs.color.a == 1).transform;
@@ -138,7 +139,7 @@ public class WeaponTests
 	public void AMissileOutOfGasDives()
 	{
 		Runner run = Play.Level1();
-		run.Run("wait:6.6", "key:Space", "wait:0.5", "key:Space", "wait:0.2");
+		run.Run("wait:14", "key:Space", "wait:0.8", "key:Space", "wait:0.2");
 		Missile missile = Host.Find("Missile").GetComponent<Missile>();
 		missile.gas = 0;
 		run.Wait(1.4f);

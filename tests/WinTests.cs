@@ -88,7 +88,7 @@ public class WinTests
 	{
 		Runner run = Play.Level1();
 		Control c = Play.Control;
-		foreach (string name in new[] { "pigeon -1.45", "pigeon 0.2" }.Skip(pigeons)) Host.Find(name).SetActive(false);
+		foreach (string name in new[] { "pigeon -1.53", "pigeon 0.2" }.Skip(pigeons)) Host.Find(name).SetActive(false);
 		foreach (string name in new[] { "tower -1.2", "tower -0.6" }.Skip(towers)) Host.Find(name).SetActive(false);
 		for (int i = 1; i <= craters; i++)
 		{
