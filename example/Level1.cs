@@ -154,7 +154,7 @@ static partial class Scenes
 		// a strike: falls only as a lobbed sheep; its whistle carries the sound and smoke trail
 		(GameObject, GameObject) Strike(string name, bool lobbed)
 		{
-			GameObject go = Art.Prefab(name, "4a");
+			GameObject go = Art.Prefab(name);
 			go.layer = Weapons;
 			go.Add<MeshRenderer>();
 			go.Add<tk2dSprite>();
@@ -208,7 +208,7 @@ static partial class Scenes
 			h._thunderChatter = Art.Clip("thunder chatter", 1);
 			h._artilleryChatter = Art.Clip("artillery chatter", 1);
 		});
-		GameObject store = Art.Sprite("store button", hud.transform, 1.5f, 0.9f).gameObject;
+		GameObject store = Art.Sprite("storeButton", hud.transform, 1.5f, 0.9f).gameObject;
 		store.Add<Barracks>();
 		store.Add<TBTap>().message = new TBComponent.Message("Purchase");
 		store.Add<TBLongPress>().message = new TBComponent.Message("Purchase");
