@@ -143,8 +143,8 @@ static partial class Scenes
 		landTrig.Box<BoxCollider>(0.3f, 0.2f, true);
 		landTrig.Add<AudioSource>();
 		GameObject pause = Art.Obj("pausePlayReset", hud.transform, 1.42f, -0.87f);
-		pause.Add<AudioSource>();
-		pause.Add<FadeIn>();
+		pause.Add<AudioSource>().clip = Art.Clip("music", 60);
+		pause.Add<FadeIn>()._isDesert = last;
 		Art.Sprite("retrySprite", pause.transform, 0.1f, 0, 0, "rt");
 		Art.Sprite("quitSprite", pause.transform, 0.2f, 0, 0, "qu");
 		TextMesh autoLand = Art.Text("autoLandText", hud.transform);
