@@ -59,6 +59,26 @@ public class WinTests
 		Assert.False(Host.Find("tutorialCard(Clone)").activeSelf);
 	}
 
+	/// <summary>Level 1's card comes when the plane crosses its trigger, and with tutorial set once landing opens.</summary>
+	[Fact]
+	public void TheTutorialCardAlsoComesOnItsTriggerAndOnceLandingOpens()
+	{
+		Runner run = Play.Level1();
+		Control c = Play.Control;
+		c.tutorial = true;
+		Play.BombTowers(run);
+		run.Wait(3.5f);
+		Assert.True(Host.Find("tutorialCard(Clone)").activeSelf);
+		Assert.True(c.isPaused);
+		run.Run("key:Space", "wait:0.5");
+		Assert.False(c.isPaused);
+		Host.Find("tutorial zone").transform.position = c._plane.transform.position + new Vector3(0.5f, 0, 0);
+		run.Wait(1.5f);
+		Assert.Equal(2, run.Lines.Count(l => l.EndsWith("spawn TutorialPool tutorialCard")));
+		Assert.True(c.isPaused);
+		Assert.False(PlayerPrefs.HasKey("Level 1Tutorial"));
+	}
+
 	[Fact]
 	public void WithNoJoystickForSevenSecondsTheGamePausesUntilOneIsBack()
 	{
