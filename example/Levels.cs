@@ -97,7 +97,7 @@ static partial class Scenes
 	static void Level(bool last)
 	{
 		var kit = new Kit();
-		Camera main = Art.Camera(0, 0, -20);
+		Art.Camera(0, 0, -20);
 		Camera score = Art.Obj("Score Camera", null, 0.064f, 0, -20).Add<Camera>();
 
 		// the plane
@@ -122,7 +122,7 @@ static partial class Scenes
 			part.Add<Rigidbody>();
 			part.Box<BoxCollider>(0.05f, 0.05f, true);
 		}
-		Airplane airplane = plane.Add<Airplane>(a =>
+		plane.Add<Airplane>(a =>
 		{
 			a.exp1 = kit.exp1;
 			a.exp2 = kit.exp2;
@@ -151,7 +151,8 @@ static partial class Scenes
 		autoLand.gameObject.Add<AutoLandText>();
 		Art.Sprite("black", autoLand.transform);
 
-		GameObject bomb = Weapon("bomb", "x", kit);
+		GameObject bomb = Weapon("bomb", "x");
+		bomb.Box<BoxCollider>(0.06f, 0.06f, true);
 		bomb.Add<Bomb>(b =>
 		{
 			b.scoreText = bomb.GetComponentInChildren<TextMesh>();
@@ -162,11 +163,9 @@ static partial class Scenes
 			b.crack1 = b.crack2 = b.crack3 = b.crack4 = b.crack5 = b.crack6 = b.crack7 = kit.crack;
 			b.disintegrate = Fx("disintegrate");
 		});
-		Rigidbody bombBody = bomb.Add<Rigidbody>();
-		bombBody.constraints = RigidbodyConstraints.FreezePositionZ;
+		bomb.Add<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
 
-		GameObject heavy = Weapon("bigMommaBomb", "o", kit);
-		heavy.GetComponent<BoxCollider>().enabled = false;
+		GameObject heavy = Weapon("bigMommaBomb", "o");
 		heavy.Box<CapsuleCollider>(0.06f, 0.12f, true);
 		heavy.Box<SphereCollider>(0.08f, 0.08f, true);
 		heavy.Add<Rigidbody>().isKinematic = true;
@@ -183,7 +182,8 @@ static partial class Scenes
 			b.sExp2 = b.exp2 = kit.exp2;
 		});
 
-		GameObject missile = Weapon("missile", "m", kit);
+		GameObject missile = Weapon("missile", "m");
+		missile.Box<BoxCollider>(0.06f, 0.06f, true);
 		missile.Box<SphereCollider>(0.06f, 0.06f, true);
 		missile.Add<Rigidbody>().isKinematic = true;
 		Art.Obj("trail", missile.transform).Add<ParticleSystem>();
@@ -308,13 +308,12 @@ static partial class Scenes
 		});
 	}
 
-	/// <summary>A weapon: its sprite, trigger, sound, and the letter child that tells towers what hit them.</summary>
-	static GameObject Weapon(string name, string letter, Kit kit)
+	/// <summary>A weapon: its sprite, sound, and the letter child that tells towers what hit them.</summary>
+	static GameObject Weapon(string name, string letter)
 	{
 		GameObject go = Art.Prefab(name, "4a");
 		go.layer = Weapons;
 		go.Add<tk2dSprite>();
-		go.Box<BoxCollider>(0.06f, 0.06f, true);
 		go.Add<AudioSource>();
 		Art.Text("scoreText", go.transform, 0, 0.1f, 0, letter);
 		return go;
