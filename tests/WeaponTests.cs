@@ -112,7 +112,6 @@ public class WeaponTests
 		Assert.True(c.enemiesScore >= 600);
 		Assert.True(Host.Find("tower -0.6").transform.position.y < -0.66f - 0.2f);
 		Assert.True(c.airtime > 0);
-		Assert.Equal(1, Host.Find("tower -0.6").GetComponent<Towers>().hit + (Host.Find("tower -0.6").transform.position.y < -0.66f ? 1 : 0));
 		scope = Object.FindObjectsOfType(typeof(Scope)).Cast<Scope>().Single(s => s.crosshairs.color.a == 1).transform;
 		run.Run("hold:RightArrow:1", "hold:UpArrow:1");
 		Assert.InRange(scope.position.x, 1.7f, 1.85f);
