@@ -41,13 +41,17 @@ static partial class Scenes
 		flak.Add<tk2dSprite>();
 		flak.Add<tk2dSpriteAnimator>();
 		GameObject barrel = Art.Obj("barrel", flak.transform, 0, 0.05f);
+		// the flak's own spray goes back to FlakPool after its yieldTime of 1 s
+		GameObject spray = Art.Prefab("flakSpray");
+		spray.Add<ParticleSystem>();
+		spray.Add<FlakPoolDespawn>();
 		flak.Add<Flak>(f =>
 		{
 			f.ex1 = kit.exp1;
 			f.ex2 = kit.exp2;
 			f.flakBullet = bullet;
 			f.dirtExplosion = kit.dirt;
-			f.towerSpray = kit.towerSpray;
+			f.towerSpray = spray;
 			f.cPar = barrel;
 			f.c = Art.Obj("c", barrel.transform, 0.03f);
 			f.c2 = Art.Obj("c2", barrel.transform, -0.03f);

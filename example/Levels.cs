@@ -330,12 +330,17 @@ static partial class Scenes
 			s.fadeSpeed = 1;
 			s.scale = true;
 		});
+		// the roof's box lies inside the tower's, low enough to meet the tile under it as the tower goes
+		GameObject roof = Art.Obj("roof", tower.transform, 0, 0.25f, 0, "17a");
+		roof.Box<BoxCollider>(0.1f, 0.04f).center = new Vector3(0, -0.04f, 0);
+		roof.Add<Rigidbody>().isKinematic = true;
+		roof.Add<Roof>();
 		tower.Add<Towers>(t =>
 		{
 			t.smokePuffD = t.smokePuffM = t.smokePuffL = puff;
 			t.scoreText = t.scorePlus = kit.scorePlus;
 			t.towerSpray = kit.towerSpray;
-			t.roof = Art.Obj("roof", tower.transform, 0, 0.25f, 0, "17a").transform;
+			t.roof = roof.transform;
 		});
 	}
 }

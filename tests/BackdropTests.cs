@@ -96,11 +96,15 @@ public class EffectTests
 		run.Run("wait:0.1", "key:Space");
 		while (!run.Lines.Any(l => l.EndsWith("spawn FlakPool dirt"))) run.Frames(1);
 		Transform dirt = Host.Find("dirt(Clone)").transform;
+		Transform spray = Host.Find("flakSpray(Clone)").transform;
 		run.Wait(0.9f);
 		Assert.True(dirt.gameObject.activeSelf);
+		Assert.True(spray.gameObject.activeSelf);
 		run.Wait(0.2f);
 		Assert.False(dirt.gameObject.activeSelf);
 		Assert.Same(PoolManager.Pools["FlakPool"].transform, dirt.parent);
+		Assert.False(spray.gameObject.activeSelf);
+		Assert.Same(PoolManager.Pools["FlakPool"].transform, spray.parent);
 	}
 
 	[Theory]

@@ -16,8 +16,11 @@ public class TargetTests
 		Assert.Equal(-0.66f - 0.24f, tower.transform.position.y, 2);
 		Assert.True(tower.gameObject.activeSelf);
 		Assert.Equal(2, c.totalTowers);
+		int supports = LayerMask.NameToLayer("Tower Supports");
+		Assert.NotEqual(supports, tower.roof.gameObject.layer);
 		run.Run("wait:3.9", "key:Space", "wait:3");
 		Assert.False(tower.gameObject.activeSelf);
+		Assert.Equal(supports, tower.roof.gameObject.layer);
 		Assert.Equal(1, c.totalTowers);
 		Assert.Equal(1, Count(run, "text scorePlus(Clone): +1000"));
 		Assert.Equal(2 * 500 + 1000, c.enemiesScore);
