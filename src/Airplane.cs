@@ -311,7 +311,7 @@ public class Airplane : MonoBehaviour {
 	IEnumerator LerpNoseSmoke() {
 		Color nD = noseDive.startColor;
 		while(noseDive.startColor.a < 1) {
-			noseDive.startColor = new Color(nD.r, nD.g, nD.b, nD.a+1);
+			noseDive.startColor = new Color(nD.r, nD.g, nD.b, nD.a+0.1f);
 			nD = noseDive.startColor;
 			yield return null;
 		}

@@ -34,7 +34,7 @@ public class AutoLandText : MonoBehaviour {
 		}
 		
 		while(gameObject.activeInHierarchy) {
-			mat.color = new Color(0, 0, 0, black.color.a - 0.1f);
+			mat.color = new Color(1, 1, 1, black.color.a - 0.1f);
 			black.color = new Color(0, 0, 0, black.color.a - 0.2f);
 			yield return null;
 		}

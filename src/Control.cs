@@ -295,7 +295,7 @@ public class Control : MonoBehaviour
         if (sTravel.Length == 0)
         {
             canClickLand = true;
-            StartCoroutine(CanLand());
+            StartCoroutine("CanLand");
         }
 
 
@@ -1468,7 +1468,6 @@ public class Control : MonoBehaviour
             bool runThrough = true;
 
             boostNum += 1;
-            boostDir = dir;
 
             switch (dir)
             {
@@ -1527,6 +1526,8 @@ public class Control : MonoBehaviour
 
             if (runThrough)
             {
+                boostDir = dir;
+
                 if (!booster)
                 {
                     StartCoroutine(BoostSub());
@@ -1590,8 +1591,7 @@ public class Control : MonoBehaviour
 		landAudio.clip = rButton;
 		landAudio.Play();
 		
-        // Stopping by name only affects coroutines started with the string overload; CanLand is
-        // started by reference, so the flashing ends through landButtonFlash.
+        // CanLand is started by name, so this ends its flashing at once.
         StopCoroutine("CanLand");
         landButtonFlash = false;
         landButton.color = new Color(1, 1, 1, 0);
@@ -1646,7 +1646,8 @@ public class Control : MonoBehaviour
     public void Unpause()
     {
         isPaused = false;
-        pauseSprite.scale = new Vector3(1, 1, 1);
+        foreach (tk2dSprite item in pauseMenuArray)
+            item.scale = new Vector3(1, 1, 1);
         AudioListener.volume = 1;
         Time.timeScale = 1;
 
@@ -1658,10 +1659,9 @@ public class Control : MonoBehaviour
                 {
                     AudioPaused pScript = i.GetComponent<AudioPaused>();
 
-                    // The paused flag is never cleared here, so a source paused once is played
-                    // again on every later unpause.
                     if (pScript.paused)
                     {
+                        pScript.paused = false;
                         if (pScript.gameObject.activeInHierarchy)
                         {
                             i.Play();
@@ -1671,7 +1671,7 @@ public class Control : MonoBehaviour
             }
         }
 
-        StartCoroutine(ResetPauseT());
+        StartCoroutine("ResetPauseT");
     }
 
     IEnumerator ResetPauseT()
@@ -1693,6 +1693,8 @@ public class Control : MonoBehaviour
     public IEnumerator Pause()
     {
         isPaused = true;
+        // The panel may still be sliding back from the last pause.
+        StopCoroutine("ResetPauseT");
         // Muted at once; sources are also paused below so they resume from the same place.
         AudioListener.volume = 0f;
         pauseMenuArray[0].scale = new Vector3(1.2f, 1.2f, 1);

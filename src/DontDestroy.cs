@@ -19,10 +19,10 @@ public class DontDestroy : MonoBehaviour
         foreach (Transform i in t) 
 		{
 			GameObject go = i.gameObject;
-			// Returns on the first "pp" child, leaving the remaining children as they are.
+			// A "pp" child goes back to LevelPool, every other active child to GameStuff.
 			if (go.tag == "pp") {
 				PoolManager.Pools["LevelPool"].Despawn(i);
-				return;
+				continue;
 			}
 			
 			if (go.activeSelf) {

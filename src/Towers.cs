@@ -185,7 +185,7 @@ public class Towers : MonoBehaviour
         // The last tower falling starts the landing phase on Control.
         if (c.totalTowers == 0)
         {
-            c.StartCoroutine(c.CanLand());
+            c.StartCoroutine("CanLand");
         }
 
         newPos = t.position.y;
@@ -251,7 +251,7 @@ public class Towers : MonoBehaviour
 
             // Eases y toward newPos at 3 units per second each frame, which also undoes the shake
             // offset.
-            float newY = Vector3.MoveTowards(t.position, new Vector3(0f, newPos, 0f), speed * Time.deltaTime).y;
+            float newY = Vector3.MoveTowards(t.position, new Vector3(t.position.x, newPos, t.position.z), speed * Time.deltaTime).y;
 
             t.position = new Vector3(t.position.x, newY, t.position.z);
 			
@@ -416,7 +416,7 @@ public class Towers : MonoBehaviour
 
         beenHit = false;
 
-        StartCoroutine(Shake());
+        StartCoroutine("Shake");
     }
 
     IEnumerator Shake()

@@ -32,9 +32,9 @@ public class Zeppelin : MonoBehaviour {
 	}
 
     IEnumerator GetPlane() {
-        yield return new WaitForSeconds(0.1f);
-        // pScript stays null until this 0.1 s wait ends.
+        // Control sets its pScript in Awake, so it is there before the wait.
         pScript = GameObject.FindGameObjectWithTag("10a").GetComponent<Control>().pScript;
+        yield return new WaitForSeconds(0.1f);
     }
 
     IEnumerator UpdateY() {

@@ -83,6 +83,7 @@ public class LevelTests
 			run.Frames(1);
 			retry = System.Math.Max(retry, loader.retrying.renderer.material.color.a);
 		}
+		foreach (Transform pooled in loader.dDestroy.transform) Assert.False(pooled.gameObject.activeSelf, pooled.name);
 		while (!Play.Control.canClick) run.Frames(1);
 		Assert.Equal(2, run.Lines.Count(l => l.EndsWith(" scene Level 1")));
 		Assert.InRange(Host.Clock - crash, 3.5f, 5.5f);
@@ -123,5 +124,8 @@ public class LevelTests
 		float x = c._plane.transform.position.x;
 		run.Wait(1);
 		Assert.Equal(x + 0.5f, c._plane.transform.position.x, 1);
+		run.Run("key:Escape", "wait:1", "key:Escape", "wait:0.05", "key:Escape", "wait:1");
+		Assert.Equal(0, Time.timeScale);
+		Assert.Equal(0.65f, c.pausePlayReset.transform.position.x);
 	}
 }

@@ -29,7 +29,7 @@ static class Play
 
 	/// <summary>Two bombs on each tower in the first pass: both towers gone by 14.1 s.</summary>
 	public static void BombTowers(Runner run) =>
-		run.Run("wait:1.85", "key:Space", "key:Space", "wait:1.15", "key:Space", "key:Space", "wait:2");
+		run.Run("wait:1.65", "key:Space", "key:Space", "wait:1.15", "key:Space", "key:Space", "wait:2.2");
 
 	/// <summary>Runs until the level's win screen is up and counted.</summary>
 	public static WinScreen Win(Runner run, float seconds = 50)

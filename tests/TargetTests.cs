@@ -12,8 +12,9 @@ public class TargetTests
 		Runner run = Play.Level1();
 		Control c = Play.Control;
 		Towers tower = Host.Find("tower -1.2").GetComponent<Towers>();
-		run.Run("wait:1.85", "key:Space", "wait:3");
+		run.Run("wait:1.85", "key:Space", "wait:1.2");
 		Assert.Equal(-0.66f - 0.24f, tower.transform.position.y, 2);
+		run.Wait(1.8f);
 		Assert.True(tower.gameObject.activeSelf);
 		Assert.Equal(2, c.totalTowers);
 		int supports = LayerMask.NameToLayer("Tower Supports");
@@ -32,9 +33,9 @@ public class TargetTests
 	{
 		Runner run = Play.Level1();
 		Towers tower = Host.Find("tower -1.2").GetComponent<Towers>();
-		run.Run("wait:1.85", "key:Space", "key:Space");
+		run.Run("wait:1.65", "key:Space", "key:Space");
 		while (tower.hit == 0) run.Frames(1);
-		run.Wait(0.25f);
+		run.Wait(0.05f);
 		Assert.Equal(1, tower.hit);
 		Assert.True(tower.roof.position.y > -0.88f + 0.1f);
 		run.Wait(2);
