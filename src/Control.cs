@@ -760,7 +760,7 @@ public class Control : MonoBehaviour
                         {
                             if (analog != 0)
                             {
-                                newDir = Mathf.RoundToInt(analog);
+                                newDir = (int)Mathf.Sign(analog);
                                 analogDown = true;
                             }
                         }
@@ -1758,7 +1758,7 @@ public class Control : MonoBehaviour
             {
                 if (analog != 0)
                 {
-                    newDir = Mathf.RoundToInt(analog);
+                    newDir = (int)Mathf.Sign(analog);
                     analogDown = true;
                 }
             }

@@ -26,7 +26,7 @@ public class EndScreenBadge : MonoBehaviour
 	
 	public IEnumerator Do(int nu) 
 	{
-		// Defaults to 3, so totals falling in gaps between ranges keep the lowest class.
+		// Defaults to 3; each class range starts where the one below it ends.
 		int classR = 3;
 		switch(nu) {
 			case 1:
@@ -34,10 +34,10 @@ public class EndScreenBadge : MonoBehaviour
 				if (totStars >= 0 && totStars < 30) {
 					classR = 3;
 				}
-				else if (totStars >= 31 && totStars < 40) {
+				else if (totStars >= 30 && totStars < 40) {
 					classR = 2;
 				}
-				else if (totStars >= 41 && totStars < 50) {
+				else if (totStars >= 40 && totStars < 50) {
 					classR = 1;
 				}
 			break;
@@ -45,10 +45,10 @@ public class EndScreenBadge : MonoBehaviour
 				if (totStars >= 50 && totStars < 65) {
 					classR = 3;
 				}
-				else if (totStars >= 66 && totStars < 80) {
+				else if (totStars >= 65 && totStars < 80) {
 					classR = 2;
 				}
-				else if (totStars >= 81 && totStars < 90) {
+				else if (totStars >= 80 && totStars < 90) {
 					classR = 1;
 				}
 			break;
@@ -56,10 +56,10 @@ public class EndScreenBadge : MonoBehaviour
 				if (totStars >= 90 && totStars < 95) {
 					classR = 3;
 				}
-				else if (totStars >= 96 && totStars < 105) {
+				else if (totStars >= 95 && totStars < 105) {
 					classR = 2;
 				}
-				else if (totStars >= 106 && totStars < 120) {
+				else if (totStars >= 105 && totStars < 120) {
 					classR = 1;
 				}
 			break;
@@ -67,10 +67,10 @@ public class EndScreenBadge : MonoBehaviour
 				if (totStars >= 120 && totStars < 130) {
 					classR = 3;
 				}
-				else if (totStars >= 131 && totStars < 140) {
+				else if (totStars >= 130 && totStars < 140) {
 					classR = 2;
 				}
-				else if (totStars >= 141 && totStars < 150) {
+				else if (totStars >= 140 && totStars < 150) {
 					classR = 1;
 				}
 			break;
@@ -78,7 +78,7 @@ public class EndScreenBadge : MonoBehaviour
 				if (totStars >= 150 && totStars < 165) {
 					classR = 3;
 				}
-				else if (totStars >= 166 && totStars <= 179) {
+				else if (totStars >= 165 && totStars <= 179) {
 					classR = 2;
 				}
 				else if (totStars >= 180) {

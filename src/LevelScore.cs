@@ -199,7 +199,6 @@ public class LevelScore : MonoBehaviour {
 			// A pending star result animates only if it beats the stored best; the key is removed
 			// only in that case.
 			if (PlayerPrefs.HasKey(lName + "stars")) {
-				StartCoroutine(SetScore());
 				canScroll = true;
 				stars = PlayerPrefs.GetInt(lName + "stars", 0);
 				if (stars > highStars) {
@@ -336,13 +335,14 @@ public class LevelScore : MonoBehaviour {
 				printedScore = Mathf.RoundToInt(Mathf.MoveTowards(printedScore, (float)highScore, scrollSpeed * Time.deltaTime));
 				levelScore.text = printedScore.ToString();
 			}
-			// Only the last star spawned fades; earlier ones keep the alpha they were spawned
-			// with.
-			if (fadeStars == 1) {
+			// Every star spawned so far fades in, the earlier ones on to full.
+			if (fadeStars >= 1) {
 				star4.color = new Color(1, 1, 1, Color.Lerp(star4.color, new Color(1, 1, 1, 1f), 10f * Time.deltaTime).a);
-			} else if (fadeStars == 2) {
+			}
+			if (fadeStars >= 2) {
 				star5.color = new Color(1, 1, 1, Color.Lerp(star5.color, new Color(1, 1, 1, 1f), 10f * Time.deltaTime).a);
-			} else if (fadeStars == 3) {
+			}
+			if (fadeStars == 3) {
 				star6.color = new Color(1, 1, 1, Color.Lerp(star6.color, new Color(1, 1, 1, 1f), 10f * Time.deltaTime).a);
 			}
 		}

@@ -223,8 +223,9 @@ public class LevelSelector : MonoBehaviour {
 		}
 
 		if (offSetY != 0f) {	
-			// Stops at the first and last of the sixty rows. Stick values between -1 and 1 are not
-			// caught here and are rounded into the step below.
+			// A stick value between -1 and 1 counts as the whole step it rounds to. Stops at the
+			// first and last of the sixty rows.
+			offSetY = Mathf.RoundToInt(offSetY);
 			if (currentBar == 0 && offSetY == -1f || currentBar == 59 && offSetY == 1f) {
 				return;
 			}

@@ -209,8 +209,8 @@ public class MainMenu : MonoBehaviour
 		        aim = 1;
 	        }
 
-	        // Each axis counts as one step per push: it must return to exactly 0 before it can
-	        // move again, so holding a stick does not repeat.
+	        // Each axis counts as one step per push, the stick from its first reading past 0: it
+	        // must return to exactly 0 before it can move again, so holding a stick does not repeat.
 	        if(!dPadDown)
 	        {
 				if(axisMove != 0)
@@ -231,7 +231,7 @@ public class MainMenu : MonoBehaviour
 				{
 					analogDown = true; 
 					move = true;
-					aim = axisInput;
+					aim = Mathf.Sign(axisInput);
 				}
 	        }
 	        else if(axisInput == 0)
@@ -241,8 +241,7 @@ public class MainMenu : MonoBehaviour
 
 	        if(move)
 	        {
-		        // Only exact ±1 moves the cursor; an analog value in between sets move without
-		        // changing the selection.
+		        // Only exact ±1 moves the cursor.
 		        if(aim == 1)
 				{
 					selected += 1;
@@ -320,6 +319,8 @@ public class MainMenu : MonoBehaviour
 
 	private IEnumerator QuitGame()
 	{
+		// The dialog is gone, so neither confirm nor cancel is read again during the fade.
+		quitConfirm = false;
 		PoolManager.Pools["MenuPool"].Despawn(quitGUIInstance);
 		targetAlpha = 1;
 		StartCoroutine(DrumsFade());

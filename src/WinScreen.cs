@@ -262,7 +262,7 @@ public class WinScreen : MonoBehaviour {
         // Save must run before the reveal, because it sets newHighScore and doUpdateRank, which
         // Fade and SnapFinish read.
         Save();
-        StartCoroutine(Fade());
+        StartCoroutine("Fade");
         yield return new WaitForSeconds(0.1f);
         // startUpdate must be true before Fade reaches its first check, which comes after 0.2s
         // plus the panel fade, or Fade stops early.
@@ -273,7 +273,7 @@ public class WinScreen : MonoBehaviour {
     /// <summary>
     /// Maps the star total from before this level to a rank (1 to 5, breaking at 50/90/120/150
     /// stars) and a class within it (3 = third, 1 = first). Example: 100 stars is rank 3,
-    /// BomberHawk, class 2. Fields left at 1 keep their value when no branch matches.
+    /// BomberHawk, class 2. Each class range starts where the one below it ends.
     /// </summary>
     void SetRank(){
         int totStars = lastTotalStars;
@@ -286,10 +286,10 @@ public class WinScreen : MonoBehaviour {
             if(totStars >= 0 && totStars < 30){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
                 oldClass =3;
-            }else if(totStars >= 31 && totStars < 40){
+            }else if(totStars >= 30 && totStars < 40){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
                 oldClass =2;
-            }else if(totStars >= 41 && totStars <50){
+            }else if(totStars >= 40 && totStars <50){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
@@ -300,10 +300,10 @@ public class WinScreen : MonoBehaviour {
             if(totStars >= 50 && totStars < 65){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
                 oldClass =3;
-            }else if(totStars >= 66 && totStars < 80){
+            }else if(totStars >= 65 && totStars < 80){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
                 oldClass =2;
-            }else if(totStars >= 81 && totStars <90){
+            }else if(totStars >= 80 && totStars <90){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
@@ -314,10 +314,10 @@ public class WinScreen : MonoBehaviour {
             if(totStars >= 90 && totStars < 95){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
                 oldClass =3;
-            }else if(totStars >= 96 && totStars < 105){
+            }else if(totStars >= 95 && totStars < 105){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
                 oldClass =2;
-            }else if(totStars >= 106 && totStars <120){
+            }else if(totStars >= 105 && totStars <120){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
@@ -329,10 +329,10 @@ public class WinScreen : MonoBehaviour {
             if(totStars >= 120 && totStars < 130){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
                 oldClass =3;
-            }else if(totStars >= 131 && totStars < 140){
+            }else if(totStars >= 130 && totStars < 140){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
                 oldClass =2;
-            }else if(totStars >= 141 && totStars <150){
+            }else if(totStars >= 140 && totStars <150){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
@@ -343,7 +343,7 @@ public class WinScreen : MonoBehaviour {
             if(totStars >= 150 && totStars < 165){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
                 oldClass =3;
-            }else if(totStars >= 166 && totStars <=179){
+            }else if(totStars >= 165 && totStars <=179){
                 ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
                 oldClass =2;
             }else if(totStars >= 180){
@@ -373,9 +373,9 @@ public class WinScreen : MonoBehaviour {
             ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BabyBomber");
             if(totStars >= 0 && totStars < 30){
                 newClass =3;
-            }else if(totStars >= 31 && totStars < 40){
+            }else if(totStars >= 30 && totStars < 40){
                 newClass =2;
-            }else if(totStars >= 41 && totStars <50){
+            }else if(totStars >= 40 && totStars <50){
                 newClass =1;
             }
         }else if(totStars >= 50 && totStars < 90){
@@ -383,9 +383,9 @@ public class WinScreen : MonoBehaviour {
             ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_AirMarshall");
             if(totStars >= 50 && totStars < 65){
                newClass =3;
-            }else if(totStars >= 66 && totStars < 80){
+            }else if(totStars >= 65 && totStars < 80){
                 newClass =2;
-            }else if(totStars >= 81 && totStars <90){
+            }else if(totStars >= 80 && totStars <90){
                 newClass =1;
             }
         }else if(totStars >= 90 && totStars < 120){
@@ -393,9 +393,9 @@ public class WinScreen : MonoBehaviour {
             ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BomberHawk");
             if(totStars >= 90 && totStars < 95){
                 newClass =3;
-            }else if(totStars >= 96 && totStars < 105){
+            }else if(totStars >= 95 && totStars < 105){
                 newClass =2;
-            }else if(totStars >= 106 && totStars <120){
+            }else if(totStars >= 105 && totStars <120){
                 newClass =1;
             }
         }else if(totStars >= 120 && totStars < 150){
@@ -403,9 +403,9 @@ public class WinScreen : MonoBehaviour {
             ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BomberAce");
             if(totStars >= 120 && totStars < 130){
                 newClass =3;
-            }else if(totStars >= 131 && totStars < 140){
+            }else if(totStars >= 130 && totStars < 140){
                 newClass =2;
-            }else if(totStars >= 141 && totStars <150){
+            }else if(totStars >= 140 && totStars <150){
                 newClass =1;
             }
         }else if(totStars >= 150){
@@ -413,7 +413,7 @@ public class WinScreen : MonoBehaviour {
             ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_SupremeCommander");
             if(totStars >= 150 && totStars < 165){
                 newClass =3;
-            }else if(totStars >= 166 && totStars <=179){
+            }else if(totStars >= 165 && totStars <=179){
                 newClass =2;
             }else if(totStars >= 180){
                newClass =1;
@@ -464,43 +464,43 @@ public class WinScreen : MonoBehaviour {
             theNewRank= 1;
             if(totStars >= 0 && totStars < 30){
                 theNewClass =3;
-            }else if(totStars >= 31 && totStars < 40){
+            }else if(totStars >= 30 && totStars < 40){
                 theNewClass =2;
-            }else if(totStars >= 41 && totStars <50){
+            }else if(totStars >= 40 && totStars <50){
                 theNewClass =1;
             }
         }else if(totStars >= 50 && totStars < 90){
             theNewRank= 2;
             if(totStars >= 50 && totStars < 65){
                 theNewClass =3;
-            }else if(totStars >= 66 && totStars < 80){
+            }else if(totStars >= 65 && totStars < 80){
                 theNewClass =2;
-            }else if(totStars >= 81 && totStars <90){
+            }else if(totStars >= 80 && totStars <90){
                 theNewClass =1;
             }
         }else if(totStars >= 90 && totStars < 120){
             theNewRank= 3;
             if(totStars >= 90 && totStars < 95){
                 theNewClass =3;
-            }else if(totStars >= 96 && totStars < 105){
+            }else if(totStars >= 95 && totStars < 105){
                 theNewClass =2;
-            }else if(totStars >= 106 && totStars <120){
+            }else if(totStars >= 105 && totStars <120){
                 theNewClass =1;
             }
         }else if(totStars >= 120 && totStars < 150){
             theNewRank= 4;
             if(totStars >= 120 && totStars < 130){
                 theNewClass =3;
-            }else if(totStars >= 131 && totStars < 140){
+            }else if(totStars >= 130 && totStars < 140){
                 theNewClass =2;
-            }else if(totStars >= 141 && totStars <150){
+            }else if(totStars >= 140 && totStars <150){
                 theNewClass =1;
             }
         }else if(totStars >= 150){
             theNewRank= 5;
             if(totStars >= 150 && totStars < 165){
                 theNewClass =3;
-            }else if(totStars >= 166 && totStars <=179){
+            }else if(totStars >= 165 && totStars <=179){
                 theNewClass =2;
             }else if(totStars >= 180){
                 theNewClass =1;
@@ -595,7 +595,7 @@ public class WinScreen : MonoBehaviour {
         
         snapUpdateRank = true;
         StopCoroutine("Fade");
-        // Clearing startUpdate ends the DoUpdate loop, and Fade stops at its next check.
+        // Clearing startUpdate ends the DoUpdate loop.
         startUpdate = false;
         aud.Stop();
        
@@ -617,6 +617,10 @@ public class WinScreen : MonoBehaviour {
         ((tk2dBaseSprite)airtime).color =new Color(1,1,1,1);
         ((tk2dBaseSprite)rankClass).color =new Color(1,1,1,1);
         ((tk2dBaseSprite)rankName).color =new Color(1,1,1,1);
+        ((tk2dBaseSprite)rankBadge).color =new Color(1,1,1,1);
+        ((tk2dBaseSprite)retry).color =new Color(1,1,1,1);
+        ((tk2dBaseSprite)quit).color =new Color(1,1,1,1);
+        ((tk2dBaseSprite)next).color =new Color(1,1,1,1);
         // Star visibility follows the same thresholds Fade uses: more than 0, more than 1, exactly
         // 3.
         if(starNum > 0){
@@ -781,13 +785,13 @@ public class WinScreen : MonoBehaviour {
         int totStars = 0;
         int oStars = 0;
         oStars = PlayerPrefs.GetInt(s+"stars",0);
-        // Stars are stored only when this run beats the level's best. The new star count is then
-        // added to TotalStars, and the rank is checked against that new total.
+        // Stars are stored only when this run beats the level's best. The stars gained over that
+        // best are then added to TotalStars, and the rank is checked against that new total.
         if(starNum > oStars){
             PlayerPrefs.SetInt(s+"stars",starNum);
             totStars = PlayerPrefs.GetInt("TotalStars",0);
-            PlayerPrefs.SetInt("TotalStars",totStars+ starNum);
-            CheckIfUpdateRank(totStars + starNum);
+            PlayerPrefs.SetInt("TotalStars",totStars+ starNum - oStars);
+            CheckIfUpdateRank(totStars + starNum - oStars);
         }
     }
     /// <summary>

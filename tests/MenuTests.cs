@@ -21,11 +21,14 @@ public class MenuTests
 		Assert.Equal("Level Selector", Application.loadedLevelName);
 	}
 
-	[Fact]
-	public void RankIsSelectedAndOpensTheRankScreen()
+	/// <summary>By the arrow key, or by a stick push from its first reading past 0.</summary>
+	[Theory]
+	[InlineData("key:RightArrow")]
+	[InlineData("axis:LAnalogX:0.3:0.02 axis:LAnalogX:1:0.1")]
+	public void RankIsSelectedAndOpensTheRankScreen(string steps)
 	{
 		Runner run = Menu();
-		run.Run("key:RightArrow");
+		run.Run(steps.Split(' '));
 		Assert.Equal("MainMenu_Play_OFF", Host.Find("playSprite").GetComponent<tk2dSprite>().spriteName);
 		run.Run("key:Space", "wait:3");
 		Assert.Equal("Rank", Application.loadedLevelName);

@@ -28,6 +28,11 @@ public class SelectorTests
 		run.Run("key:UpArrow", "wait:0.2");
 		Assert.True(Highlighted(1));
 		Assert.Equal(top, Host.Find("rows").transform.position.y);
+		run.Run("axis:LAnalogY:-0.7:0.05", "wait:0.2");
+		Assert.True(Highlighted(1));
+		run.Run("axis:LAnalogY:0.7:0.05", "wait:0.2");
+		Assert.True(Highlighted(2));
+		Assert.Equal(top + 0.45f, Host.Find("rows").transform.position.y, 3);
 		for (int i = 0; i < 61; i++) run.Run("key:DownArrow", "wait:0.2");
 		Assert.True(Highlighted(60));
 		Assert.Equal(top + 59 * 0.45f, Host.Find("rows").transform.position.y, 3);

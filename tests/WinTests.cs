@@ -22,6 +22,31 @@ public class WinTests
 		Assert.Equal(1, PlayerPrefs.GetInt("TotalStars"));
 	}
 
+	/// <summary>A pick during the panel's fade skips the reveal with every button and the badge shown.</summary>
+	[Fact]
+	public void SkippingDuringTheFadeShowsTheButtons()
+	{
+		Runner run = Play.Level1();
+		while (Host.Find("winScreen(Clone)")?.activeSelf != true) run.Frames(1);
+		WinScreen w = Host.Find("winScreen(Clone)").GetComponent<WinScreen>();
+		run.Run("wait:1.3", "key:Space", "wait:0.2");
+		foreach (tk2dSprite s in new[] { w.quit, w.retry, w.next, w.rankBadge }) Assert.Equal(1, s.color.a);
+	}
+
+	/// <summary>A replay that beats its stored stars adds only the gain; 30 stars is the second class.</summary>
+	[Fact]
+	public void ABetterReplayAddsOnlyTheStarsGained()
+	{
+		Runner run = Play.Level1();
+		PlayerPrefs.SetInt("Level 1stars", 1);
+		PlayerPrefs.SetInt("TotalStars", 30);
+		foreach (string name in new[] { "pigeon -1.53", "pigeon 0.2", "tower -1.2", "tower -0.6" }) Host.Find(name).SetActive(false);
+		Play.Win(run);
+		Assert.Contains(run.Lines, l => l.EndsWith("sprite rankClass: Stripes_SecondClass"));
+		Assert.Equal(2, PlayerPrefs.GetInt("Level 1stars"));
+		Assert.Equal(31, PlayerPrefs.GetInt("TotalStars"));
+	}
+
 	[Fact]
 	public void NextLeadsToTheNextLevelAndAfterTheLastToRankAskingForARatingOnce()
 	{
