@@ -104,6 +104,7 @@ public class BigMommaBomb : MonoBehaviour
         launchSpeed=0.2f;
         bent=false;
         used=false;
+        justTouched=false;
         if (startDone==false) {
             t=transform;
             cCol = GetComponent<CapsuleCollider>();
@@ -217,10 +218,10 @@ public class BigMommaBomb : MonoBehaviour
         audio.Play();
     }
     IEnumerator LerpSpeed() {
-        // This adds 0.02 per frame until 5, so the acceleration depends on the frame rate. At 60
-        // fps, going from 1.2 to 5 takes about 3.2 s.
+        // This adds 1.2 per second until 5, so going from 1.2 to 5 takes about 3.2 s at any frame
+        // rate.
         while(speed<5f) {
-            speed+=0.02f;
+            speed+=1.2f*Time.deltaTime;
             yield return null;
         }
     }
@@ -258,14 +259,16 @@ public class BigMommaBomb : MonoBehaviour
                 }
                 controlScript.currentWeapons--;
                 partS.Stop();
-                // The bomb is hidden rather than despawned at once, so its particle trail can
-                // finish first.
+                // The bomb is hidden and its colliders switched off rather than despawned at once,
+                // so its particle trail can finish first.
                 sp.color = new Color(1,1,1,0);
                 flames.Sprite.color = new Color(1,1,1,0);
                 launched = false;
                 textMat.color = new Color(1,1,1,0);
                 partS.enableEmission=false;
                 speed=0;
+                cCol.enabled=false;
+                sCol.enabled=false;
                 FireScore(score);
                 // Despawn is delayed until every particle has died. Despawning earlier would cut
                 // the trail off.

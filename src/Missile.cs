@@ -82,6 +82,7 @@ public class Missile : MonoBehaviour {
 	private Material textMat;
 	private tk2dSpriteAnimator anim;
 	private float speed;
+	private float emissionRate;
 	
 	private int yUp;
 	private bool despawned;
@@ -95,6 +96,7 @@ public class Missile : MonoBehaviour {
 		t.position = new Vector3(t.position.x, t.position.y, -0.1f);
 		name = "Missile";
 		partS.Clear();
+		partS.emissionRate = emissionRate;
 		launchStars2.Clear();
 		startTime = -1;
 		m = mSound[Random.Range(0,mSound.Length)];
@@ -151,6 +153,7 @@ public class Missile : MonoBehaviour {
 			boxCol = GetComponent<BoxCollider>();
 			sphereCol = GetComponent<SphereCollider>();
 			partS = GetComponentInChildren<ParticleSystem>();
+			emissionRate = partS.emissionRate;
 			textMat = scoreText.renderer.material;
 			rExp = new GameObject[2];
 			rExp[0] = exp1;

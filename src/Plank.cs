@@ -11,12 +11,12 @@ public class Plank : MonoBehaviour {
 	private Rigidbody r;
 	private int rDir = 1;
 
-	void Start () {
+	void OnSpawned () {
 		r = rigidbody;
 		StartCoroutine(Despawn());
 		rRot = Random.Range(1000f, 10000f);
-		// Random.Range on ints excludes the upper bound, so this gives -1 or 0 and never 1.
-		rDir = Random.Range(-1, 1);
+		// Random.Range on ints excludes the upper bound: 0 or 1, turned into -1 or 1.
+		rDir = Random.Range(0, 2) * 2 - 1;
 	}
 	IEnumerator Despawn(){
 		yield return new WaitForSeconds(4);

@@ -40,6 +40,7 @@ public class Scope : MonoBehaviour {
 		fade = false;
 		frozen = false;
 		lastFrozenOb = null;
+		canCheckTrigger = true;
 	}
 
 	public void PlayScope()

@@ -129,14 +129,18 @@ public class SheepBarrage : MonoBehaviour {
 	private IEnumerator SlowMotion()
 	{
 		yield return new WaitForSeconds(1.5f);
-		// Slow motion starts 1.5s after launch and is undone when the bomb explodes.
-		Time.timeScale = 0.2f;
+		// Slow motion starts 1.5s after launch, unless the bomb has already exploded, and is undone
+		// when it explodes.
+		if(!exploded)
+			Time.timeScale = 0.2f;
 	}
 	
 	private IEnumerator DestroyTarget(bool justSelf)
 	{
 		
-		
+		// Set first, so a second trigger while time scale climbs back cannot start DestroyTarget
+		// again.
+		exploded = true;	
 		if(doSlowMo)
 		{
 			// Time scale climbs back by 0.1 per frame, so from 0.2 it returns to normal in about 8
@@ -148,9 +152,6 @@ public class SheepBarrage : MonoBehaviour {
 			}
 		}
 		
-		// Set only after time scale is restored, so a second trigger during that ramp can start
-		// DestroyTarget again.
-		exploded = true;	
 		Vector3 pos = t.position;
 		
 		randomExplosion = exp[Random.Range(0, exp.Length)];
@@ -165,7 +166,7 @@ public class SheepBarrage : MonoBehaviour {
 		yield return new WaitForSeconds(.01f);
 		randomExplosion = exp[Random.Range(0, exp.Length)];
 		pos = t.position;
-		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, -.2f), pos.y + Random.Range(-.2f, -.2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
+		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, .2f), pos.y + Random.Range(-.2f, .2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
 		yield return null;
 		ex.GetComponent<tk2dSprite>().scale = new Vector3(.6f, .6f, 1f);
 		ex.GetComponent<ExplosionSound>().BigMommaExplosion();
@@ -173,7 +174,7 @@ public class SheepBarrage : MonoBehaviour {
 		yield return new WaitForSeconds(.01f);
 		randomExplosion = exp[Random.Range(0, exp.Length)];
 		pos = t.position;
-		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, -.2f), pos.y + Random.Range(-.2f, -.2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
+		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, .2f), pos.y + Random.Range(-.2f, .2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
 		yield return null;
 		ex.GetComponent<tk2dSprite>().scale = new Vector3(.7f, .7f, 1f);
 		ex.GetComponent<ExplosionSound>().BigMommaExplosion();

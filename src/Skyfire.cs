@@ -34,7 +34,7 @@ public class Skyfire : MonoBehaviour {
 		AudioClip[] noises = new AudioClip[2];
 		noises[0] = whistle1;
 		noises[1] = whistle2;
-		// Start plays the whistle once per instance, not once per spawn.
+		// Start picks the whistle once per instance; OnSpawned plays it again on every spawn.
 		whistleSource.clip = noises[Random.Range(0,noises.Length)];
 		whistleSource.Play();
 		
@@ -56,6 +56,7 @@ public class Skyfire : MonoBehaviour {
 		r.isKinematic = false;
 		r.WakeUp();
 		whistleSource.particleSystem.enableEmission = true;
+		whistleSource.Play();
 		exploded = false;
 		// The aim point is taken once per spawn, although the passed-target check reads _target's
 		// live position.
@@ -83,7 +84,7 @@ public class Skyfire : MonoBehaviour {
 			t.LookAt(targetPoint);
 			// Keeps only the z rotation so LookAt leaves the bomb turned in the 2D plane alone.
 			t.rotation = new Quaternion(0f, 0f, t.rotation.z, t.rotation.w);
-			t.Translate(t.right * speed * Time.deltaTime);
+			t.Translate(Vector3.right * speed * Time.deltaTime);
 			
 			yield return null;
 		}
@@ -115,7 +116,7 @@ public class Skyfire : MonoBehaviour {
 		yield return new WaitForSeconds(.01f);
 		randomExplosion = exp[Random.Range(0, exp.Length)];
 		pos = t.position;
-		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, -.2f), pos.y + Random.Range(-.2f, -.2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
+		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, .2f), pos.y + Random.Range(-.2f, .2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
 		yield return null;
 		ex.GetComponent<tk2dSprite>().scale = new Vector3(.6f, .6f, 1f);
 		ex.GetComponent<ExplosionSound>().BigMommaExplosion();
@@ -123,7 +124,7 @@ public class Skyfire : MonoBehaviour {
 		yield return new WaitForSeconds(.01f);
 		randomExplosion = exp[Random.Range(0, exp.Length)];
 		pos = t.position;
-		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, -.2f), pos.y + Random.Range(-.2f, -.2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
+		ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, new Vector3(pos.x - Random.Range(-.2f, .2f), pos.y + Random.Range(-.2f, .2f), -3f), Quaternion.Euler(0, 0, Random.Range(0,360)));
 		yield return null;
 		ex.GetComponent<tk2dSprite>().scale = new Vector3(.7f, .7f, 1f);
 		ex.GetComponent<ExplosionSound>().BigMommaExplosion();

@@ -29,7 +29,7 @@ public class SmokePuff : MonoBehaviour {
 		dSprite.color = new Color(1f, 1f, 1f, .6f);
 		
 		if(scale)
-			dSprite.scale = new Vector3(Random.Range(minScale,maxScale), Random.Range(minScale,maxScale), dSprite.scale.z);
+			dSprite.scale = new Vector3(Random.Range((float)minScale,maxScale), Random.Range((float)minScale,maxScale), dSprite.scale.z);
 		
 		dRot = Random.Range(-50f, 50f);
 		

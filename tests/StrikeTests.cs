@@ -60,6 +60,59 @@ public class StrikeTests
 		Assert.False(PlayerPrefs.HasKey("SheepBarrages"));
 	}
 
+	/// <summary>The first strike heads straight for its target's point.</summary>
+	[Fact]
+	public void ASkyfireFliesStraightAtItsTarget()
+	{
+		Runner run = Play.Level1();
+		run.Run("key:Alpha1");
+		Skyfire s = null;
+		while (s == null) { run.Frames(1); s = Object.FindObjectsOfType(typeof(Skyfire)).Cast<Skyfire>().FirstOrDefault(b => b.gameObject.activeSelf); }
+		run.Frames(2);
+		for (int i = 0; i < 20; i++)
+		{
+			Vector3 at = s.transform.position;
+			run.Frames(1);
+			Vector3 moved = s.transform.position - at, to = s.targetPoint - at;
+			Assert.True(Mathf.Abs(moved.x * to.y - moved.y * to.x) <= 0.05f * moved.magnitude * to.magnitude);
+		}
+	}
+
+	static SheepBarrage SlowSheep(Runner run)
+	{
+		run.Run("key:Alpha3");
+		SheepBarrage s = null;
+		while (s == null) { run.Frames(1); s = Object.FindObjectsOfType(typeof(SheepBarrage)).Cast<SheepBarrage>().FirstOrDefault(b => b.gameObject.activeSelf && b.doSlowMo); }
+		return s;
+	}
+
+	/// <summary>A slow-motion sheep whose target goes before the slow motion begins leaves time at full speed.</summary>
+	[Fact]
+	public void ASlowMotionSheepBlownEarlyLeavesTimeAtFullSpeed()
+	{
+		Runner run = Play.Level1();
+		SlowSheep(run)._target.gameObject.SetActive(false);
+		run.Wait(3);
+		Assert.Equal(1, Time.timeScale, 3);
+	}
+
+	/// <summary>A second contact while time speeds up again blows the sheep only once.</summary>
+	[Fact]
+	public void ASecondContactAsTimeSpeedsUpBlowsTheSheepOnce()
+	{
+		Runner run = Play.Level1();
+		SheepBarrage s = SlowSheep(run);
+		while (Time.timeScale > 0.3f) run.Frames(1);
+		while (Time.timeScale < 0.25f) run.Frames(1);
+		Assert.Equal("bridge", s._target.name);
+		s.transform.position = Host.Find("bridge piece 3").transform.position;
+		s.rigidbody.velocity = Vector3.zero;
+		Vector3 at = s.transform.position;
+		run.Frames(30);
+		Assert.Equal(3, Object.FindObjectsOfType(typeof(ExplosionSound)).Cast<ExplosionSound>().Count(e =>
+			e.gameObject.activeSelf && Mathf.Abs(e.transform.position.x - at.x) + Mathf.Abs(e.transform.position.y - at.y) < 0.6f));
+	}
+
 	/// <summary>The first sheep slows time, its blast restores it; a sheep whose target is gone blows up alone.</summary>
 	[Fact]
 	public void TheSheepBarrageUndoesItsSlowMotionAndBlowsUpWhenItsTargetIsGone()

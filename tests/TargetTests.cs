@@ -200,4 +200,20 @@ public class TargetTests
 		Assert.Equal("PlaneFire", tank.flame.clip);
 		Assert.True(tank.gameObject.activeSelf);
 	}
+
+	/// <summary>The rocks of a blown tile go after 4 s, and so do the same rocks when the next tile reuses them.</summary>
+	[Fact]
+	public void RocksGoAfterFourSecondsEachTimeTheyAreSpawned()
+	{
+		Runner run = Play.Level1();
+		foreach (string name in new[] { "tile 2", "tile 5" })
+		{
+			Crater tile = Host.Find(name).GetComponent<Crater>();
+			tile.StartCoroutine(tile.Blow());
+			run.Wait(1);
+			Assert.Contains(Object.FindObjectsOfType(typeof(Plank)).Cast<Plank>(), p => p.gameObject.activeInHierarchy);
+			run.Wait(3.5f);
+			Assert.DoesNotContain(Object.FindObjectsOfType(typeof(Plank)).Cast<Plank>(), p => p.gameObject.activeInHierarchy);
+		}
+	}
 }

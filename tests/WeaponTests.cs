@@ -148,4 +148,46 @@ public class WeaponTests
 		Assert.True(after.y < before.y - 0.2f);
 		Assert.True(after.x > before.x);
 	}
+
+	/// <summary>A heavy bomb gone straight after meeting a crate still sounds on a crate in its next flight.</summary>
+	[Fact]
+	public void AReusedHeavyBombSoundsOnTheNextCrate()
+	{
+		Runner run = Play.Level1();
+		Control c = Play.Control;
+		GameObject second = (GameObject)Object.Instantiate(Host.Find("crate -0.22"));
+		second.transform.position = new Vector3(0.5f, -0.85f, 0);
+		foreach (GameObject crate in new[] { Host.Find("crate -0.22"), second })
+		{
+			c.bigMommaVal = 1;
+			run.Run("key:Space", "wait:0.5");
+			BigMommaBomb b = Host.Find("BigMomma").GetComponent<BigMommaBomb>();
+			b.transform.position = crate.transform.position;
+			run.Frames(3);
+			Assert.True(b.childAud.isPlaying);
+			// The first crate stands on a ground tile, which blows the bomb up and sends it back at once.
+			if (crate != second) Assert.False(b.gameObject.activeSelf);
+			run.Wait(1);
+		}
+	}
+
+	/// <summary>A scope that locks on something as it goes back to its pool locks again when it is reused.</summary>
+	[Fact]
+	public void AReusedScopeLocksAgain()
+	{
+		Runner run = Play.Level1();
+		run.Run("wait:14", "key:Space", "wait:1.5", "hold:LeftArrow:0.15", "hold:DownArrow:0.08", "wait:0.05");
+		Scope first = Host.Find("scope(Clone)").GetComponent<Scope>();
+		run.Run("wait:1.45", "key:Space", "wait:3.6");
+		first.transform.position = Host.Find("tower -1.2").transform.position + new Vector3(0, 0, -10);
+		run.Frames(2);
+		Assert.True(first.isFrozen());
+		run.Wait(0.3f);
+		Assert.False(first.gameObject.activeSelf);
+		run.Run("key:Space", "wait:0.3");
+		Assert.True(first.gameObject.activeSelf);
+		run.Run("hold:LeftArrow:0.15");
+		Assert.True(first.isFrozen());
+		Assert.Equal(-1.2f, first.transform.position.x, 3);
+	}
 }

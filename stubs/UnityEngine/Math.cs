@@ -145,7 +145,7 @@ namespace UnityEngine
 
 		static float Wrap(float a) => a < 0 ? a + 360 : a;
 
-		static Quaternion Normalized(Quaternion q)
+		internal static Quaternion Normalized(Quaternion q)
 		{
 			float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
 			return n == 0 ? identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);

@@ -364,7 +364,8 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get => parentField == null ? localRotationField : parentField.rotation * localRotationField;
-			set => localRotationField = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
+			// Kept at unit length, as the engine does with any rotation it is given.
+			set => localRotationField = Quaternion.Normalized(parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value);
 		}
 
 		internal Vector3 lossyScale => parentField == null ? localScaleField : Vector3.Scale(parentField.lossyScale, localScaleField);
