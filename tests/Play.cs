@@ -41,5 +41,5 @@ static class Play
 		return w;
 	}
 
-	static WinScreen WinScreen() => Host.Find("winScreen(Clone)")?.GetComponent<WinScreen>() is WinScreen w && w.gameObject.activeSelf ? w : null;
+	public static WinScreen WinScreen() => Host.Find("winScreen(Clone)")?.GetComponent<WinScreen>() is WinScreen w && w.gameObject.activeSelf ? w : null;
 }

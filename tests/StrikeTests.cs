@@ -66,8 +66,7 @@ public class StrikeTests
 	{
 		Runner run = Play.Level1();
 		run.Run("key:Alpha1");
-		Skyfire s = null;
-		while (s == null) { run.Frames(1); s = Object.FindObjectsOfType(typeof(Skyfire)).Cast<Skyfire>().FirstOrDefault(b => b.gameObject.activeSelf); }
+		Skyfire s = FirstActive<Skyfire>(run, b => true);
 		run.Frames(2);
 		for (int i = 0; i < 20; i++)
 		{
@@ -78,12 +77,22 @@ public class StrikeTests
 		}
 	}
 
+	/// <summary>Runs frame by frame until an active T matches.</summary>
+	static T FirstActive<T>(Runner run, System.Func<T, bool> match) where T : Component
+	{
+		T found = null;
+		while (found == null)
+		{
+			run.Frames(1);
+			found = Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(b => b.gameObject.activeSelf && match(b));
+		}
+		return found;
+	}
+
 	static SheepBarrage SlowSheep(Runner run)
 	{
 		run.Run("key:Alpha3");
-		SheepBarrage s = null;
-		while (s == null) { run.Frames(1); s = Object.FindObjectsOfType(typeof(SheepBarrage)).Cast<SheepBarrage>().FirstOrDefault(b => b.gameObject.activeSelf && b.doSlowMo); }
-		return s;
+		return FirstActive<SheepBarrage>(run, b => b.doSlowMo);
 	}
 
 	/// <summary>A slow-motion sheep whose target goes before the slow motion begins leaves time at full speed.</summary>

@@ -27,8 +27,8 @@ public class WinTests
 	public void SkippingDuringTheFadeShowsTheButtons()
 	{
 		Runner run = Play.Level1();
-		while (Host.Find("winScreen(Clone)")?.activeSelf != true) run.Frames(1);
-		WinScreen w = Host.Find("winScreen(Clone)").GetComponent<WinScreen>();
+		WinScreen w;
+		while ((w = Play.WinScreen()) == null) run.Frames(1);
 		run.Run("wait:1.3", "key:Space", "wait:0.2");
 		foreach (tk2dSprite s in new[] { w.quit, w.retry, w.next, w.rankBadge }) Assert.Equal(1, s.color.a);
 	}
