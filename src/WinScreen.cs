@@ -143,26 +143,26 @@ public class WinScreen : MonoBehaviour {
         dScore = 0;
         // All counters restart at zero so the next spawn counts up from nothing.
         totalScore = 0;
-        ((tk2dBaseSprite)quit).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)next).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)retry).color = new Color(1,1,1,0);        
-        ((tk2dBaseSprite)pan).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)airtime).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)bomb).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)pidgeon).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)star1).color= new Color(1,1,1,0);
-        ((tk2dBaseSprite)star2).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)star3).color = new Color(1,1,1,0);
+        quit.color = new Color(1,1,1,0);
+        next.color = new Color(1,1,1,0);
+        retry.color = new Color(1,1,1,0);        
+        pan.color = new Color(1,1,1,0);
+        airtime.color = new Color(1,1,1,0);
+        bomb.color = new Color(1,1,1,0);
+        pidgeon.color = new Color(1,1,1,0);
+        star1.color= new Color(1,1,1,0);
+        star2.color = new Color(1,1,1,0);
+        star3.color = new Color(1,1,1,0);
         // Text alpha lives on the shared renderer materials, not on the TextMesh, so it is reset
         // here as well.
         totalR.color = new Color(1,1,1,0);
         airtimeR.color = new Color(1,1,1,0);
         bombsLR.color =new Color(1,1,1,0);
         pidKR.color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)rankName).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)rankBadge).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)rankClass).color = new Color(1,1,1,0);
-        ((tk2dBaseSprite)highScoreSprite).color = new Color(1,1,1,0);
+        rankName.color = new Color(1,1,1,0);
+        rankBadge.color = new Color(1,1,1,0);
+        rankClass.color = new Color(1,1,1,0);
+        highScoreSprite.color = new Color(1,1,1,0);
     }
 	/// <summary>
 	/// Gathers this level's results from Control and the scene, works out the score and the star
@@ -281,73 +281,73 @@ public class WinScreen : MonoBehaviour {
       
         if(totStars >= 0&&totStars < 50){
             oldRank= 1;
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_babyBomber");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BabyBomber");
+            rankName.SetSprite("EndScreenTXT_babyBomber");
+            rankBadge.SetSprite("WINGS_BabyBomber");
             if(totStars >= 0 && totStars < 30){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
+                rankClass.SetSprite("Stripes_ThirdClass");
                 oldClass =3;
             }else if(totStars >= 30 && totStars < 40){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
+                rankClass.SetSprite("Stripes_SecondClass");
                 oldClass =2;
             }else if(totStars >= 40 && totStars <50){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
+                rankClass.SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
         }else if(totStars >= 50 && totStars < 90){
             oldRank= 2;
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_AirMarshall");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_AirMarshall");
+            rankName.SetSprite("EndScreenTXT_AirMarshall");
+            rankBadge.SetSprite("WINGS_AirMarshall");
             if(totStars >= 50 && totStars < 65){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
+                rankClass.SetSprite("Stripes_ThirdClass");
                 oldClass =3;
             }else if(totStars >= 65 && totStars < 80){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
+                rankClass.SetSprite("Stripes_SecondClass");
                 oldClass =2;
             }else if(totStars >= 80 && totStars <90){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
+                rankClass.SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
         }else if(totStars >= 90 && totStars < 120){
             oldRank= 3;
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_BomberHawk");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BomberHawk");
+            rankName.SetSprite("EndScreenTXT_BomberHawk");
+            rankBadge.SetSprite("WINGS_BomberHawk");
             if(totStars >= 90 && totStars < 95){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
+                rankClass.SetSprite("Stripes_ThirdClass");
                 oldClass =3;
             }else if(totStars >= 95 && totStars < 105){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
+                rankClass.SetSprite("Stripes_SecondClass");
                 oldClass =2;
             }else if(totStars >= 105 && totStars <120){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
+                rankClass.SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
             
         }else if(totStars >= 120 && totStars < 150){
             oldRank= 4;
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_BomberAce");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BomberAce");
+            rankName.SetSprite("EndScreenTXT_BomberAce");
+            rankBadge.SetSprite("WINGS_BomberAce");
             if(totStars >= 120 && totStars < 130){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
+                rankClass.SetSprite("Stripes_ThirdClass");
                 oldClass =3;
             }else if(totStars >= 130 && totStars < 140){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
+                rankClass.SetSprite("Stripes_SecondClass");
                 oldClass =2;
             }else if(totStars >= 140 && totStars <150){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
+                rankClass.SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
         }else if(totStars >= 150){
             oldRank= 5;
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_SupremeCommander");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_SupremeCommander");
+            rankName.SetSprite("EndScreenTXT_SupremeCommander");
+            rankBadge.SetSprite("WINGS_SupremeCommander");
             if(totStars >= 150 && totStars < 165){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
+                rankClass.SetSprite("Stripes_ThirdClass");
                 oldClass =3;
             }else if(totStars >= 165 && totStars <=179){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
+                rankClass.SetSprite("Stripes_SecondClass");
                 oldClass =2;
             }else if(totStars >= 180){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
+                rankClass.SetSprite("Stripes_FirstClass");
                 oldClass =1;
             }
         }
@@ -362,15 +362,15 @@ public class WinScreen : MonoBehaviour {
         // The name and badge fade out first only when the rank itself changes. The alpha drops 0.1
         // per frame, about ten frames.
         if(!snapUpdateRank && theNewRank != oldRank){
-            while(((tk2dBaseSprite)rankName).color.a > 0){
-                ((tk2dBaseSprite)rankName).color = new Color(1,1,1,((tk2dBaseSprite)rankName).color.a-0.1f);
-                ((tk2dBaseSprite)rankBadge).color = new Color(1,1,1,((tk2dBaseSprite)rankBadge).color.a-0.1f);
+            while(rankName.color.a > 0){
+                rankName.color = new Color(1,1,1,rankName.color.a-0.1f);
+                rankBadge.color = new Color(1,1,1,rankBadge.color.a-0.1f);
                 yield return null;
             }
         }
         if(totStars >= 0&&totStars < 50){
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_babyBomber");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BabyBomber");
+            rankName.SetSprite("EndScreenTXT_babyBomber");
+            rankBadge.SetSprite("WINGS_BabyBomber");
             if(totStars >= 0 && totStars < 30){
                 newClass =3;
             }else if(totStars >= 30 && totStars < 40){
@@ -379,8 +379,8 @@ public class WinScreen : MonoBehaviour {
                 newClass =1;
             }
         }else if(totStars >= 50 && totStars < 90){
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_AirMarshall");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_AirMarshall");
+            rankName.SetSprite("EndScreenTXT_AirMarshall");
+            rankBadge.SetSprite("WINGS_AirMarshall");
             if(totStars >= 50 && totStars < 65){
                newClass =3;
             }else if(totStars >= 65 && totStars < 80){
@@ -389,8 +389,8 @@ public class WinScreen : MonoBehaviour {
                 newClass =1;
             }
         }else if(totStars >= 90 && totStars < 120){
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_BomberHawk");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BomberHawk");
+            rankName.SetSprite("EndScreenTXT_BomberHawk");
+            rankBadge.SetSprite("WINGS_BomberHawk");
             if(totStars >= 90 && totStars < 95){
                 newClass =3;
             }else if(totStars >= 95 && totStars < 105){
@@ -399,8 +399,8 @@ public class WinScreen : MonoBehaviour {
                 newClass =1;
             }
         }else if(totStars >= 120 && totStars < 150){
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_BomberAce");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_BomberAce");
+            rankName.SetSprite("EndScreenTXT_BomberAce");
+            rankBadge.SetSprite("WINGS_BomberAce");
             if(totStars >= 120 && totStars < 130){
                 newClass =3;
             }else if(totStars >= 130 && totStars < 140){
@@ -409,8 +409,8 @@ public class WinScreen : MonoBehaviour {
                 newClass =1;
             }
         }else if(totStars >= 150){
-            ((tk2dBaseSprite)rankName).SetSprite("EndScreenTXT_SupremeCommander");
-            ((tk2dBaseSprite)rankBadge).SetSprite("WINGS_SupremeCommander");
+            rankName.SetSprite("EndScreenTXT_SupremeCommander");
+            rankBadge.SetSprite("WINGS_SupremeCommander");
             if(totStars >= 150 && totStars < 165){
                 newClass =3;
             }else if(totStars >= 165 && totStars <=179){
@@ -423,15 +423,15 @@ public class WinScreen : MonoBehaviour {
        // The badge particles play even when only the class changes or the screen was skipped.
        rankBadgePart.Play();
         if(!snapUpdateRank){
-            while(((tk2dBaseSprite)rankName).color.a < 1){
-                ((tk2dBaseSprite)rankName).color = new Color(1,1,1,((tk2dBaseSprite)rankName).color.a+0.1f);
-                ((tk2dBaseSprite)rankBadge).color = new Color(1,1,1,((tk2dBaseSprite)rankBadge).color.a+0.1f);
+            while(rankName.color.a < 1){
+                rankName.color = new Color(1,1,1,rankName.color.a+0.1f);
+                rankBadge.color = new Color(1,1,1,rankBadge.color.a+0.1f);
                 yield return null;
             }
             if(newClass != oldClass){
                 yield return new WaitForSeconds(0.2f);
-                while(((tk2dBaseSprite)rankClass).color.a > 0){
-                    ((tk2dBaseSprite)rankClass).color = new Color(1,1,1,((tk2dBaseSprite)rankClass).color.a-0.1f);
+                while(rankClass.color.a > 0){
+                    rankClass.color = new Color(1,1,1,rankClass.color.a-0.1f);
                     yield return null;
                 }
             }
@@ -440,15 +440,15 @@ public class WinScreen : MonoBehaviour {
         // The stripes sprite is replaced only when the class differs from the one shown at spawn.
         if(newClass != oldClass){
             if(newClass == 3){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_ThirdClass");
+                rankClass.SetSprite("Stripes_ThirdClass");
             }else if(newClass == 2){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_SecondClass");
+                rankClass.SetSprite("Stripes_SecondClass");
             }else if(newClass == 1){
-                ((tk2dBaseSprite)rankClass).SetSprite("Stripes_FirstClass");
+                rankClass.SetSprite("Stripes_FirstClass");
             }
             if(!snapUpdateRank){
-                while(((tk2dBaseSprite)rankClass).color.a < 1){
-                    ((tk2dBaseSprite)rankClass).color = new Color(1,1,1,((tk2dBaseSprite)rankClass).color.a+0.1f);
+                while(rankClass.color.a < 1){
+                    rankClass.color = new Color(1,1,1,rankClass.color.a+0.1f);
                     yield return null;
                 }
             }
@@ -515,8 +515,7 @@ public class WinScreen : MonoBehaviour {
     /// The order is quit, retry, next.
     /// </summary>
     public tk2dSprite[] btnArray(){
-        tk2dSprite[] array = new tk2dSprite[]{quit,retry,next};
-        return array;
+        return new tk2dSprite[]{quit,retry,next};
     }
     /// <summary>
     /// Per-frame driver for the reveal. Fade switches the flags on one by one, and SnapFinish ends
@@ -525,7 +524,7 @@ public class WinScreen : MonoBehaviour {
     IEnumerator DoUpdate(){
         while(startUpdate){
             if(fadePidgeon){
-                ((tk2dBaseSprite)pidgeon).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)pidgeon).color,colorEnd,duration*Time.deltaTime).a);
+                pidgeon.color = new Color(1,1,1,Color.Lerp(pidgeon.color,colorEnd,duration*Time.deltaTime).a);
                 
                 // Counts move at 8000 points per second. At 60 fps that is about 133 per frame, so
                 // 4000 points take about half a second.
@@ -534,13 +533,13 @@ public class WinScreen : MonoBehaviour {
                 
             }
             if(fadeAirtime){
-                ((tk2dBaseSprite)airtime).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)airtime).color,colorEnd,duration*Time.deltaTime).a);
+                airtime.color = new Color(1,1,1,Color.Lerp(airtime.color,colorEnd,duration*Time.deltaTime).a);
                 aScore = Mathf.RoundToInt(Mathf.MoveTowards(aScore,airtimeScore,scrollSpeed*Time.deltaTime));
                 airtimeT.text = aScore.ToString();
 
             }
             if(fadeBomb){
-                ((tk2dBaseSprite)bomb).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)bomb).color,colorEnd,duration*Time.deltaTime).a);
+                bomb.color = new Color(1,1,1,Color.Lerp(bomb.color,colorEnd,duration*Time.deltaTime).a);
                 
                 bScore = Mathf.RoundToInt(Mathf.MoveTowards(bScore,bombsLeftScore,scrollSpeed*Time.deltaTime));
                 bombsLeftT.text = bScore.ToString();
@@ -561,16 +560,16 @@ public class WinScreen : MonoBehaviour {
             if(hasStopped){
             	
                 if(fadeStar1){
-                    ((tk2dBaseSprite)star1).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)star1).color,colorEnd,duration*Time.deltaTime).a);
+                    star1.color = new Color(1,1,1,Color.Lerp(star1.color,colorEnd,duration*Time.deltaTime).a);
                 }
                 if(fadeStar2){
-                    ((tk2dBaseSprite)star2).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)star2).color,colorEnd,duration*Time.deltaTime).a);
+                    star2.color = new Color(1,1,1,Color.Lerp(star2.color,colorEnd,duration*Time.deltaTime).a);
                 }
                 if(fadeStar3){
-                ((tk2dBaseSprite)star3).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)star3).color,colorEnd,duration*Time.deltaTime).a);
+                star3.color = new Color(1,1,1,Color.Lerp(star3.color,colorEnd,duration*Time.deltaTime).a);
                 }
                 if(moveHighScore && highScoreSprite != null){
-                    ((tk2dBaseSprite)highScoreSprite).color = new Color(1,1,1,Color.Lerp(((tk2dBaseSprite)highScoreSprite).color,new Color(1,1,1,1),duration*Time.deltaTime).a);
+                    highScoreSprite.color = new Color(1,1,1,Color.Lerp(highScoreSprite.color,colorEnd,duration*Time.deltaTime).a);
                     highScoreSprite.transform.localScale = Vector3.MoveTowards(highScoreSprite.transform.localScale,new Vector3(1,1,1),5*Time.deltaTime);
                     // The burst, sound and particle ramp fire once per spawn.
                     if(!spawnedHighStars){
@@ -607,34 +606,34 @@ public class WinScreen : MonoBehaviour {
         airtimeT.text = aScore.ToString();
         bombsLeftT.text = bScore.ToString();
         totalT.text = cScore.ToString();
-        ((tk2dBaseSprite)pidgeon).color = new Color(1,1,1,1);
-        ((tk2dBaseSprite)bomb).color = new Color(1,1,1,1);
+        pidgeon.color = new Color(1,1,1,1);
+        bomb.color = new Color(1,1,1,1);
         totalR.color = new Color(1,1,1,1);
         airtimeR.color =new Color(1,1,1,1);
         bombsLR.color =new Color(1,1,1,1);
         pidKR.color = new Color(1,1,1,1);
-        ((tk2dBaseSprite)pan).color = new Color(1,1,1,1);
-        ((tk2dBaseSprite)airtime).color =new Color(1,1,1,1);
-        ((tk2dBaseSprite)rankClass).color =new Color(1,1,1,1);
-        ((tk2dBaseSprite)rankName).color =new Color(1,1,1,1);
-        ((tk2dBaseSprite)rankBadge).color =new Color(1,1,1,1);
-        ((tk2dBaseSprite)retry).color =new Color(1,1,1,1);
-        ((tk2dBaseSprite)quit).color =new Color(1,1,1,1);
-        ((tk2dBaseSprite)next).color =new Color(1,1,1,1);
+        pan.color = new Color(1,1,1,1);
+        airtime.color =new Color(1,1,1,1);
+        rankClass.color =new Color(1,1,1,1);
+        rankName.color =new Color(1,1,1,1);
+        rankBadge.color =new Color(1,1,1,1);
+        retry.color =new Color(1,1,1,1);
+        quit.color =new Color(1,1,1,1);
+        next.color =new Color(1,1,1,1);
         // Star visibility follows the same thresholds Fade uses: more than 0, more than 1, exactly
         // 3.
         if(starNum > 0){
-            ((tk2dBaseSprite)star1).color= new Color(1,1,1,1);
+            star1.color= new Color(1,1,1,1);
         }
         if(starNum>1){
-            ((tk2dBaseSprite)star2).color = new Color(1,1,1,1);
+            star2.color = new Color(1,1,1,1);
         }
         if(starNum == 3){
-            ((tk2dBaseSprite)star3).color = new Color(1,1,1,1);
+            star3.color = new Color(1,1,1,1);
         }
         if(newHighScore){
             moveHighScore = true;
-            ((tk2dBaseSprite)highScoreSprite).color = new Color(1,1,1,1);
+            highScoreSprite.color = new Color(1,1,1,1);
         }
         if(doUpdateRank){
             StartCoroutine(UpdateRank());
@@ -666,19 +665,19 @@ public class WinScreen : MonoBehaviour {
         float newCol = 0;
         // The loop ends on the panel's alpha, so every element in it reaches the same alpha as the
         // panel.
-        while(((tk2dBaseSprite)pan).color.a<1){
+        while(pan.color.a<1){
             newCol +=0.1f;
             totalR.color =new Color(1,1,1,newCol);
             airtimeR.color =new Color(1,1,1,newCol);
             bombsLR.color =new Color(1,1,1,newCol);
             pidKR.color = new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)pan).color = new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)rankBadge).color = new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)rankClass).color =new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)rankName).color =new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)retry).color =new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)quit).color =new Color(1,1,1,newCol);
-            ((tk2dBaseSprite)next).color =new Color(1,1,1,newCol);
+            pan.color = new Color(1,1,1,newCol);
+            rankBadge.color = new Color(1,1,1,newCol);
+            rankClass.color =new Color(1,1,1,newCol);
+            rankName.color =new Color(1,1,1,newCol);
+            retry.color =new Color(1,1,1,newCol);
+            quit.color =new Color(1,1,1,newCol);
+            next.color =new Color(1,1,1,newCol);
             yield return null;
         }
         
@@ -783,8 +782,7 @@ public class WinScreen : MonoBehaviour {
             PlayerPrefs.SetInt(s+"newScore",totalScore);
         }
         int totStars = 0;
-        int oStars = 0;
-        oStars = PlayerPrefs.GetInt(s+"stars",0);
+        int oStars = PlayerPrefs.GetInt(s+"stars",0);
         // Stars are stored only when this run beats the level's best. The stars gained over that
         // best are then added to TotalStars, and the rank is checked against that new total.
         if(starNum > oStars){
