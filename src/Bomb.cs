@@ -68,9 +68,6 @@ public class Bomb: MonoBehaviour {
         exploded = false;
         despawned = false;
         score=0;
-        startTime=-1;
-        // startTime is set to -1 and then immediately to Time.time, so scoring always starts at
-        // spawn.
         used = false;
         startTime = Time.time; 
         if (!scoreMat) {

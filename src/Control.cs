@@ -476,9 +476,7 @@ public class Control : MonoBehaviour
 
                                     float offset = Mathf.Sin(Time.time * 5.0f) * max;
 
-                                    Vector3 each = new Vector3(planeTransform.position.x, planeTransform.position.y + offset, planeTransform.position.z);
-
-                                    planeTransform.position = each;
+                                    planeTransform.position = new Vector3(planeTransform.position.x, planeTransform.position.y + offset, planeTransform.position.z);
                                 }
                             }
                         }
@@ -1245,9 +1243,7 @@ public class Control : MonoBehaviour
                         yield break;
                     }
 
-                    bool _frozen = _scope.isFrozen();
-
-                    if (!_frozen)
+                    if (!_scope.isFrozen())
                     {
                         //Artifice for keyboard and dPad
                         float analogX = Input.GetAxis("LAnalogX");
@@ -1882,8 +1878,7 @@ public class Control : MonoBehaviour
             yield return null;
         }
 
-        DontDestroy dDest = lScript.dDestroy;
-        dDest.reloading = true;
+        lScript.dDestroy.reloading = true;
 
         lScript.loadTarget = 2;
         lScript.closing = true;
@@ -2008,7 +2003,7 @@ public class Control : MonoBehaviour
         // The tutorial popup appears only once the slide is done.
         if (tutorial)
         {
-            Transform tutor = PoolManager.Pools["TutorialPool"].Spawn(tutPopup, new Vector3(0, 0, 2.29f), Quaternion.identity);
+            PoolManager.Pools["TutorialPool"].Spawn(tutPopup, new Vector3(0, 0, 2.29f), Quaternion.identity);
         }
     }
 

@@ -96,8 +96,7 @@ public class Crates : MonoBehaviour
 	{
 		if (_collision.gameObject.tag != "3a" && !justHit) {
 			justHit = true;
-			AudioClip random = s[Random.Range(0, s.Length)];
-			audio.clip = random;
+			audio.clip = s[Random.Range(0, s.Length)];
 			audio.Play();
 			// Cooldown is the clip count times 2, so 8 clips give a 16 second wait before another
 			// bump sound.

@@ -133,8 +133,7 @@ public class HeavyBombController : MonoBehaviour
 		case 2:
 			break;
 		case 3:
-			AudioClip _clip = _artillery[Random.Range(0,_artillery.Length)];
-			_audio.clip = _clip;
+			_audio.clip = _artillery[Random.Range(0,_artillery.Length)];
 			_audio.Play();
 			break;
 		}

@@ -332,7 +332,7 @@ public class LevelScore : MonoBehaviour {
 			if (scrollScore) {
 				// Counts toward highScore at 5000 points per second, rounded every frame; at 60
 				// fps that is about 83 points per frame.
-				printedScore = Mathf.RoundToInt(Mathf.MoveTowards(printedScore, (float)highScore, scrollSpeed * Time.deltaTime));
+				printedScore = Mathf.RoundToInt(Mathf.MoveTowards(printedScore, highScore, scrollSpeed * Time.deltaTime));
 				levelScore.text = printedScore.ToString();
 			}
 			// Every star spawned so far fades in, the earlier ones on to full.

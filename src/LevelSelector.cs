@@ -273,8 +273,7 @@ public class LevelSelector : MonoBehaviour {
 	/// bound.
 	/// </summary>
 	public void Audio () {
-		AudioClip sound = rSound[Random.Range(0, rSound.Length)];
-		audio.clip = sound;
+		audio.clip = rSound[Random.Range(0, rSound.Length)];
 		audio.Play();
 	}
 }

@@ -319,7 +319,7 @@ public class Loader : MonoBehaviour
 				bPT = Mathf.MoveTowards (bPT, eBPan, speed * Time.deltaTime);
 				tPT = Mathf.MoveTowards (tPT, eTPan, speed * Time.deltaTime);
 				botPanT.localPosition = new Vector3(botPanT.localPosition.x, bPT, botPanT.localPosition.z);
-				topPanT.localPosition = new Vector4(topPanT.localPosition.x, tPT, topPanT.localPosition.z);
+				topPanT.localPosition = new Vector3(topPanT.localPosition.x, tPT, topPanT.localPosition.z);
 			}
 			if(startBorders)
 			{
@@ -376,7 +376,7 @@ public class Loader : MonoBehaviour
 				bPT = Mathf.MoveTowards (bPT, sBPan, speed * Time.deltaTime);
 				tPT = Mathf.MoveTowards (tPT, sTPan, speed * Time.deltaTime);
 				botPanT.localPosition = new Vector3(botPanT.localPosition.x, bPT, botPanT.localPosition.z);
-				topPanT.localPosition = new Vector4(topPanT.localPosition.x, tPT, topPanT.localPosition.z);
+				topPanT.localPosition = new Vector3(topPanT.localPosition.x, tPT, topPanT.localPosition.z);
 			}
 			if(startBorders)
 			{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector2, Vector3, Vector4, Quaternion, Color, Color32, Mathf,
+// Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Color32, Mathf,
 // Random, Rect): only what the game's scripts call, with Unity's conventions (left-handed axes,
 // Euler angles applied z, then x, then y, approximate vector equality, seeded Random).
 using System;
@@ -74,15 +74,6 @@ namespace UnityEngine
 		}
 
 		public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
-	}
-
-	public struct Vector4
-	{
-		public float x, y, z, w;
-
-		public Vector4(float x, float y, float z) { this.x = x; this.y = y; this.z = z; w = 0; }
-
-		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
 	}
 
 	public struct Quaternion
