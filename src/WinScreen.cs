@@ -35,10 +35,10 @@ public class WinScreen : MonoBehaviour {
     public TextMesh pidgeonsKilled;
     private Airplane planeScript;
     private int towerScore;
-    private int aScore;
-    private int bScore;
-    private int cScore;
-    private int dScore;
+    private int printedAirtime;
+    private int printedBombsLeft;
+    private int printedTotal;
+    private int printedEnemies;
     public AudioClip score1,score2,score3,score4,button1,button2,scoreTick;
     public bool setRate;
     private Color colorEnd = new Color(1,1,1,1);
@@ -53,7 +53,7 @@ public class WinScreen : MonoBehaviour {
     private bool hasStopped;
     public AudioSource aud1,aud2,aud3,aud4,clickAud;
     private AudioClip[] scores,button;
-    private tk2dSprite pan;
+    private tk2dSprite panel;
     private Material totalR,airtimeR,bombsLR,pidKR;
     private int totPid;
     private int lastTotalStars;
@@ -103,7 +103,7 @@ public class WinScreen : MonoBehaviour {
     /// </summary>
     void OnDespawned(){
         if(!startDone){
-            pan = GetComponent<tk2dSprite>();
+            panel = GetComponent<tk2dSprite>();
             totalR = totalT.renderer.material;
             airtimeR = airtimeT.renderer.material;
             bombsLR = bombsLeftT.renderer.material;
@@ -137,16 +137,16 @@ public class WinScreen : MonoBehaviour {
         airtimeT.text=null;
         pidgeonsKilled.text=null;
         bombsLeftT.text=null;
-        aScore = 0;
-        bScore = 0;
-        cScore = 0;
-        dScore = 0;
+        printedAirtime = 0;
+        printedBombsLeft = 0;
+        printedTotal = 0;
+        printedEnemies = 0;
         // All counters restart at zero so the next spawn counts up from nothing.
         totalScore = 0;
         quit.color = new Color(1,1,1,0);
         next.color = new Color(1,1,1,0);
         retry.color = new Color(1,1,1,0);        
-        pan.color = new Color(1,1,1,0);
+        panel.color = new Color(1,1,1,0);
         airtime.color = new Color(1,1,1,0);
         bomb.color = new Color(1,1,1,0);
         pidgeon.color = new Color(1,1,1,0);
@@ -528,29 +528,29 @@ public class WinScreen : MonoBehaviour {
                 
                 // Counts move at 8000 points per second. At 60 fps that is about 133 per frame, so
                 // 4000 points take about half a second.
-                dScore = Mathf.RoundToInt(Mathf.MoveTowards(dScore,enemiesScore,scrollSpeed*Time.deltaTime));
-                pidgeonsKilled.text = dScore.ToString();
+                printedEnemies = Mathf.RoundToInt(Mathf.MoveTowards(printedEnemies,enemiesScore,scrollSpeed*Time.deltaTime));
+                pidgeonsKilled.text = printedEnemies.ToString();
                 
             }
             if(fadeAirtime){
                 airtime.color = new Color(1,1,1,Color.Lerp(airtime.color,colorEnd,duration*Time.deltaTime).a);
-                aScore = Mathf.RoundToInt(Mathf.MoveTowards(aScore,airtimeScore,scrollSpeed*Time.deltaTime));
-                airtimeT.text = aScore.ToString();
+                printedAirtime = Mathf.RoundToInt(Mathf.MoveTowards(printedAirtime,airtimeScore,scrollSpeed*Time.deltaTime));
+                airtimeT.text = printedAirtime.ToString();
 
             }
             if(fadeBomb){
                 bomb.color = new Color(1,1,1,Color.Lerp(bomb.color,colorEnd,duration*Time.deltaTime).a);
                 
-                bScore = Mathf.RoundToInt(Mathf.MoveTowards(bScore,bombsLeftScore,scrollSpeed*Time.deltaTime));
-                bombsLeftT.text = bScore.ToString();
+                printedBombsLeft = Mathf.RoundToInt(Mathf.MoveTowards(printedBombsLeft,bombsLeftScore,scrollSpeed*Time.deltaTime));
+                bombsLeftT.text = printedBombsLeft.ToString();
 
             }
             if(doTotal){
-                cScore = Mathf.RoundToInt(Mathf.MoveTowards(cScore,totalScore,scrollSpeed*Time.deltaTime));
-                totalT.text = cScore.ToString();
+                printedTotal = Mathf.RoundToInt(Mathf.MoveTowards(printedTotal,totalScore,scrollSpeed*Time.deltaTime));
+                totalT.text = printedTotal.ToString();
                 // Reaching the exact total stops the looping tick sound once. It also sets
                 // hasStopped, which Fade waits on before revealing stars.
-                if(!hasStopped && cScore == totalScore){
+                if(!hasStopped && printedTotal == totalScore){
                     hasStopped = true;
                     aud.Stop();
                 }
@@ -598,21 +598,21 @@ public class WinScreen : MonoBehaviour {
         startUpdate = false;
         aud.Stop();
        
-        dScore = enemiesScore;
-        aScore = airtimeScore;
-        bScore = bombsLeftScore;
-        cScore = totalScore;
-        pidgeonsKilled.text = dScore.ToString();
-        airtimeT.text = aScore.ToString();
-        bombsLeftT.text = bScore.ToString();
-        totalT.text = cScore.ToString();
+        printedEnemies = enemiesScore;
+        printedAirtime = airtimeScore;
+        printedBombsLeft = bombsLeftScore;
+        printedTotal = totalScore;
+        pidgeonsKilled.text = printedEnemies.ToString();
+        airtimeT.text = printedAirtime.ToString();
+        bombsLeftT.text = printedBombsLeft.ToString();
+        totalT.text = printedTotal.ToString();
         pidgeon.color = new Color(1,1,1,1);
         bomb.color = new Color(1,1,1,1);
         totalR.color = new Color(1,1,1,1);
         airtimeR.color =new Color(1,1,1,1);
         bombsLR.color =new Color(1,1,1,1);
         pidKR.color = new Color(1,1,1,1);
-        pan.color = new Color(1,1,1,1);
+        panel.color = new Color(1,1,1,1);
         airtime.color =new Color(1,1,1,1);
         rankClass.color =new Color(1,1,1,1);
         rankName.color =new Color(1,1,1,1);
@@ -665,13 +665,13 @@ public class WinScreen : MonoBehaviour {
         float newCol = 0;
         // The loop ends on the panel's alpha, so every element in it reaches the same alpha as the
         // panel.
-        while(pan.color.a<1){
+        while(panel.color.a<1){
             newCol +=0.1f;
             totalR.color =new Color(1,1,1,newCol);
             airtimeR.color =new Color(1,1,1,newCol);
             bombsLR.color =new Color(1,1,1,newCol);
             pidKR.color = new Color(1,1,1,newCol);
-            pan.color = new Color(1,1,1,newCol);
+            panel.color = new Color(1,1,1,newCol);
             rankBadge.color = new Color(1,1,1,newCol);
             rankClass.color =new Color(1,1,1,newCol);
             rankName.color =new Color(1,1,1,newCol);
