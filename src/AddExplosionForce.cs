@@ -93,9 +93,9 @@ public class AddExplosionForce : MonoBehaviour {
 	{
 		if(collision1 && !blown)
 		{
-			string temp = collision.gameObject.tag;			
+			string otherTag = collision.gameObject.tag;			
 			
-			if(temp == "1a" || temp == "4a" || temp == "16a")
+			if(otherTag == "1a" || otherTag == "4a" || otherTag == "16a")
 			{
 				PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform, t.position + new Vector3(0.0f, 0.0f, -0.2f), Quaternion.identity); 
 			

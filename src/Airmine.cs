@@ -54,8 +54,8 @@ public class Airmine : MonoBehaviour {
 	void MoveYield()
 	{
 		// Needs an object tagged 10a that has Control, or Start throws.
-		GameObject plane = GameObject.FindGameObjectWithTag("10a");
-		Control cScript = plane.GetComponent<Control>(); 				
+		GameObject controller = GameObject.FindGameObjectWithTag("10a");
+		Control cScript = controller.GetComponent<Control>(); 				
 		pScript = cScript.pScript; 
 		canMove = true;		
 	}

@@ -48,7 +48,7 @@ public class BigMommaBomb : MonoBehaviour
     float rotSpeed=7;
     bool bent;
     bool launched;
-    bool used2;
+    bool detonated;
     bool hasHitTower;
     bool justTouched;
     bool startDone;
@@ -97,7 +97,7 @@ public class BigMommaBomb : MonoBehaviour
     void OnDespawned() {
         hasHitTower=false;
         speed=1.2f;
-        used2=false;
+        detonated=false;
         score=0;
         startTime=-1;
         launched=false;
@@ -238,11 +238,11 @@ public class BigMommaBomb : MonoBehaviour
         string cGT = other.gameObject.tag;
         randomSound = towerHits[UnityEngine.Random.Range(0,towerHits.Length)];
         if (cGT == "3a" || cGT == "6a" || cGT == "26a") {
-            // used2 allows only one ground detonation per flight, even if several ground triggers
-            // fire.
-            if (used2==false) {
+            // detonated allows only one ground detonation per flight, even if several ground
+            // triggers fire.
+            if (detonated==false) {
                 Crack();
-                used2=true;
+                detonated=true;
                 Transform ex = PoolManager.Pools["GameStuff"].Spawn(randomExplosion.transform,new Vector3(pos.x,pos.y,-3),Quaternion.Euler(0,0,UnityEngine.Random.Range(0,360)));
                 yield return null;
                 ex.GetComponent<tk2dSprite>().scale = new Vector3 (1.3f,1.3f,1);

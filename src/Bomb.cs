@@ -187,10 +187,10 @@ public class Bomb: MonoBehaviour {
                     }
                 }
                 if (collisionTag == "22a" || collisionTag == "24a" || collisionTag == "2a") {
-                    Transform dzy = PoolManager.Pools["GameStuff"].Spawn(disintegrate.transform,t.position + new Vector3(0,0,-5),Quaternion.Euler(0,0,Random.Range(0,360)));
-                    ParticleSystem pdzy = dzy.gameObject.GetComponent<ParticleSystem>();
-                    pdzy.enableEmission=true;
-                    pdzy.Play();
+                    Transform disintegration = PoolManager.Pools["GameStuff"].Spawn(disintegrate.transform,t.position + new Vector3(0,0,-5),Quaternion.Euler(0,0,Random.Range(0,360)));
+                    ParticleSystem disintegrationPart = disintegration.gameObject.GetComponent<ParticleSystem>();
+                    disintegrationPart.enableEmission=true;
+                    disintegrationPart.Play();
                 }
                 else if (collisionTag == "3a" || collisionTag == "6a"  || collisionTag == "26a") {
                     if (collisionTag != "26a") {
@@ -246,9 +246,9 @@ public class Bomb: MonoBehaviour {
             // A pickup or boost counts only once. If it is already used, the bomb keeps flying.
             if (exploded == false && despawned == false) {
                 if (collision.gameObject.GetComponent<Pickup>()) {
-                    Pickup pPScript = collision.GetComponent<Pickup>();
-                    if (pPScript.used == false) {
-                        pPScript.used=true;
+                    Pickup pick = collision.GetComponent<Pickup>();
+                    if (pick.used == false) {
+                        pick.used=true;
                         exploded = true;
                         controlScript.airtime+=score;
                         FireScore(score);
@@ -261,9 +261,9 @@ public class Bomb: MonoBehaviour {
                     }
                 }
                 else if (collision.GetComponent<Boost>()) {
-                    Boost bofScript = collision.gameObject.GetComponent<Boost>();
-                    if (bofScript.used == false) {
-                        bofScript.used=true;
+                    Boost booster = collision.gameObject.GetComponent<Boost>();
+                    if (booster.used == false) {
+                        booster.used=true;
                         controlScript.currentWeapons--;
                         controlScript.airtime+=score;
                         FireScore(score);

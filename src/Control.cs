@@ -284,15 +284,15 @@ public class Control : MonoBehaviour
         pauseMenuArray[1] = retrySprite;
         pauseMenuArray[2] = quitSprite;
 
-        GameObject[] sTravel = GameObject.FindGameObjectsWithTag("17a");
+        GameObject[] towerMarkers = GameObject.FindGameObjectsWithTag("17a");
 
-        foreach (GameObject st in sTravel)
+        foreach (GameObject marker in towerMarkers)
         {
-            st.transform.position = new Vector3(st.transform.position.x, st.transform.position.y, 0.008f);
+            marker.transform.position = new Vector3(marker.transform.position.x, marker.transform.position.y, 0.008f);
             totalTowers++;
         }
 
-        if (sTravel.Length == 0)
+        if (towerMarkers.Length == 0)
         {
             canClickLand = true;
             StartCoroutine("CanLand");
@@ -900,7 +900,7 @@ public class Control : MonoBehaviour
     /// </summary>
     void SwitchLevel()
     {
-        float planeFloat = planeTransform.position.y;
+        float planeY = planeTransform.position.y;
 
         // Lane 1 always drops to lane 2 with no tolerance check.
         switch (startLev)
@@ -910,9 +910,9 @@ public class Control : MonoBehaviour
                 startLev = 2;
                 break;
             case 2:
-                if (planeFloat <= (lev2.position.y + 0.1f))
+                if (planeY <= (lev2.position.y + 0.1f))
                 {
-                    if (planeFloat >= (lev2.position.y - 0.1f))
+                    if (planeY >= (lev2.position.y - 0.1f))
                     {
                         planeTransform.position = new Vector3(planeTransform.position.x, lev3.position.y, planeTransform.position.z);
                         startLev = 3;
@@ -930,9 +930,9 @@ public class Control : MonoBehaviour
                 }
                 break;
             case 3:
-                if (planeFloat <= (lev3.position.y + 0.1f))
+                if (planeY <= (lev3.position.y + 0.1f))
                 {
-                    if (planeFloat >= (lev3.position.y - 0.1f))
+                    if (planeY >= (lev3.position.y - 0.1f))
                     {
                         planeTransform.position = new Vector3(planeTransform.position.x, lev4.position.y, planeTransform.position.z);
                         startLev = 4;
@@ -950,9 +950,9 @@ public class Control : MonoBehaviour
                 }
                 break;
             case 4:
-                if (planeFloat <= (lev4.position.y + 0.1f))
+                if (planeY <= (lev4.position.y + 0.1f))
                 {
-                    if (planeFloat >= (lev4.position.y - 0.1f))
+                    if (planeY >= (lev4.position.y - 0.1f))
                     {
                         planeTransform.position = new Vector3(planeTransform.position.x, lev4.position.y, planeTransform.position.z);
                         // The bottom lane keeps its height but sets startLev 5, which arms the
@@ -972,9 +972,9 @@ public class Control : MonoBehaviour
                 }
                 break;
             case 5:
-                if (planeFloat <= (lev4.position.y + 0.1f))
+                if (planeY <= (lev4.position.y + 0.1f))
                 {
-                    if (planeFloat >= (lev4.position.y - 0.1f))
+                    if (planeY >= (lev4.position.y - 0.1f))
                     {
                         planeTransform.position = new Vector3(planeTransform.position.x, lev4.position.y, planeTransform.position.z);
                         startLev = 5;

@@ -24,11 +24,11 @@ public class EndScreenBadge : MonoBehaviour
 		rankNumber.renderer.material.color = new Color(1, 1, 1, 0);
 	}
 	
-	public IEnumerator Do(int nu) 
+	public IEnumerator Do(int tier) 
 	{
 		// Defaults to 3; each class range starts where the one below it ends.
 		int classR = 3;
-		switch(nu) {
+		switch(tier) {
 			case 1:
 				// Sub-class within the badge tier; e.g. 35 stars in tier 1 gives class 2.
 				if (totStars >= 0 && totStars < 30) {
@@ -88,7 +88,7 @@ public class EndScreenBadge : MonoBehaviour
 		}
 		
 		// Shows the tier as "n/5", e.g. "3/5".
-		rankNumber.GetComponent<TextMesh>().text = nu + "/5";
+		rankNumber.GetComponent<TextMesh>().text = tier + "/5";
 		
 		yield return new WaitForSeconds(1);
 		while (youHave.color.a < 1) {

@@ -39,7 +39,7 @@ public class EndScreenFull : MonoBehaviour
 	Transform t;
 	
 	Loader lScript;
-	EndScreenBadge doIt;
+	EndScreenBadge badge;
 	
 	bool slideDoors;
 	bool slideBorders;
@@ -137,29 +137,29 @@ public class EndScreenFull : MonoBehaviour
 		// Picks the badge tier by total stars: below 50 tier 1, 50 to 89 tier 2, 90 to 119 tier 3,
 		// 120 to 149 tier 4, 150 and up tier 5.
 		if (totStars >= 0 && totStars < 50) {
-			doIt = babyBomber.GetComponent<EndScreenBadge>();
-			doIt.totStars = totStars;
-			doIt.StartCoroutine(doIt.Do(1));
+			badge = babyBomber.GetComponent<EndScreenBadge>();
+			badge.totStars = totStars;
+			badge.StartCoroutine(badge.Do(1));
 		}
 		else if (totStars >= 50 && totStars < 90) {
-			doIt = airMarshall.GetComponent<EndScreenBadge>();
-			doIt.totStars = totStars;
-			doIt.StartCoroutine(doIt.Do(2));
+			badge = airMarshall.GetComponent<EndScreenBadge>();
+			badge.totStars = totStars;
+			badge.StartCoroutine(badge.Do(2));
 		}
 		else if (totStars >= 90 && totStars < 120) {
-			doIt = bomberHawk.GetComponent<EndScreenBadge>();
-			doIt.totStars = totStars;
-			doIt.StartCoroutine(doIt.Do(3));
+			badge = bomberHawk.GetComponent<EndScreenBadge>();
+			badge.totStars = totStars;
+			badge.StartCoroutine(badge.Do(3));
 		}
 		else if (totStars >= 120 && totStars < 150) {
-			doIt = bomberAce.GetComponent<EndScreenBadge>();
-			doIt.totStars = totStars;
-			doIt.StartCoroutine(doIt.Do(4));
+			badge = bomberAce.GetComponent<EndScreenBadge>();
+			badge.totStars = totStars;
+			badge.StartCoroutine(badge.Do(4));
 		}
 		else if (totStars >= 150) {
-			doIt = supremeCom.GetComponent<EndScreenBadge>();
-			doIt.totStars = totStars;
-			doIt.StartCoroutine(doIt.Do(5));
+			badge = supremeCom.GetComponent<EndScreenBadge>();
+			badge.totStars = totStars;
+			badge.StartCoroutine(badge.Do(5));
 		}
 		
 		audio.Play();

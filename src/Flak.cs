@@ -23,7 +23,7 @@ public class Flak : MonoBehaviour {
 	private GameObject plane;
 	private GameObject[] ex;
 
-	private float l = 1.4f;
+	private float rayLength = 1.4f;
 	public float degrees = 30.0f;
 	public float rotSpeed = 3.0f;
 
@@ -203,16 +203,16 @@ public class Flak : MonoBehaviour {
 				}
 				
 				// The beam starts at c2 at the plane's depth and points toward bang1, reaching at
-				// most l (1.4) units.
+				// most rayLength (1.4) units.
 				if (doRay) {
 					Vector3 dir = (bang1.position - c2.transform.position).normalized;	
-					if (Physics.Raycast(new Vector3(c2.transform.position.x, c2.transform.position.y, plane.transform.position.z),dir,out hit,l) && hit.collider && hit.collider.tag == "1a") {
+					if (Physics.Raycast(new Vector3(c2.transform.position.x, c2.transform.position.y, plane.transform.position.z),dir,out hit,rayLength) && hit.collider && hit.collider.tag == "1a") {
 						planeScript.DestroyPlane();
 					}
 				}
 				if (doRay2) {
 					Vector3 dir = (bang2.position - c.transform.position).normalized;
-					if (Physics.Raycast(new Vector3(c.transform.position.x, c.transform.position.y, plane.transform.position.z),dir,out hit2,l) && hit2.collider && hit2.collider.tag == "1a") {
+					if (Physics.Raycast(new Vector3(c.transform.position.x, c.transform.position.y, plane.transform.position.z),dir,out hit2,rayLength) && hit2.collider && hit2.collider.tag == "1a") {
 						planeScript.DestroyPlane();
 					}
 				}

@@ -46,7 +46,7 @@ public class LevelScore : MonoBehaviour {
 	private LevelSelector dragScript;
 	private LevelScore nextScript;
 	
-	private Transform p;
+	private Transform padlockInstance;
 	private Transform t;
 	
 	private bool scrollScore;
@@ -101,8 +101,8 @@ public class LevelScore : MonoBehaviour {
 			bestScore.text = null;
 			levelScore.text = null;
 			
-			p = PoolManager.Pools["SelectorStuff"].Spawn(padlock.transform, t.position + new Vector3(0.2f, -0.03f, -0.1f), Quaternion.identity);
-			p.parent = t;
+			padlockInstance = PoolManager.Pools["SelectorStuff"].Spawn(padlock.transform, t.position + new Vector3(0.2f, -0.03f, -0.1f), Quaternion.identity);
+			padlockInstance.parent = t;
 		}
 		else if (unlocked && !dontUnlock) {
 			levelNum.renderer.material.color = new Color(1f, 0.725f, 0.09f, 1f);
@@ -164,11 +164,11 @@ public class LevelScore : MonoBehaviour {
 			Transform par = t.parent;
 		
 			t.parent = null;
-			par.transform.parent = t;
+			par.parent = t;
 			
 			t.position = new Vector3(t.position.x, -0.17f, t.position.z);
 		
-			par.transform.parent = null;
+			par.parent = null;
 			t.parent = par;
 		}
 	}
@@ -181,9 +181,9 @@ public class LevelScore : MonoBehaviour {
 			levelNum.renderer.material.color = new Color(1f, 0.725f, 0.09f, 1f);
 			hasSetup = true;
 			
-			if (!hasDespawned && p) {
+			if (!hasDespawned && padlockInstance) {
 				hasDespawned = true;
-				PoolManager.Pools["SelectorStuff"].Despawn(p.transform);
+				PoolManager.Pools["SelectorStuff"].Despawn(padlockInstance);
 			}
 		
 			bestScore.text = "Best Score";

@@ -182,28 +182,28 @@ public class LevelSelector : MonoBehaviour {
 			return;
 		}
 	
-		float rayV = Input.GetAxisRaw("LAnalogY");
+		float analogV = Input.GetAxisRaw("LAnalogY");
 		float dPadV = Input.GetAxisRaw("DPadV");
 		float offSetY = 0f;
 		
 		// Arrow keys override the stick: down is +1, which moves to the next row.
 		if (Input.GetKey(KeyCode.DownArrow)) {
-			rayV = 1f;
+			analogV = 1f;
 		}
 		else if (Input.GetKey(KeyCode.UpArrow)) {
-			rayV = -1f;
+			analogV = -1f;
 		}
 		
 		// One step per press. The flag is also cleared 0.1 s later by UpdateYield, so holding the
 		// stick repeats about ten steps a second.
 		if (!analogDown) {
-			if (rayV != 0f) {
+			if (analogV != 0f) {
 				analogDown = true;
-				offSetY = rayV;			
+				offSetY = analogV;			
 				StartCoroutine(UpdateYield());
 			}
 		} else {
-			if (rayV == 0f) {
+			if (analogV == 0f) {
 				analogDown = false;
 			}
 		}

@@ -70,11 +70,11 @@ public class Towers : MonoBehaviour
 	}
     
 
-    public void HeavyBombHit(Transform cGT)
+    public void HeavyBombHit(Transform bomb)
     {
         hit += 7;
 
-        PoolManager.Pools["GameStuff"].Spawn(towerSpray.transform, new Vector3(cGT.position.x, cGT.position.y, t.position.z - 4f), Quaternion.identity);
+        PoolManager.Pools["GameStuff"].Spawn(towerSpray.transform, new Vector3(bomb.position.x, bomb.position.y, t.position.z - 4f), Quaternion.identity);
     }
 
     void OnTriggerEnter(Collider collision)
@@ -369,46 +369,46 @@ public class Towers : MonoBehaviour
             PoolManager.Pools["GameStuff"].Spawn(smokePuffL.transform, new Vector3(t.position.x, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
 
-        Transform cG;
+        Transform puff;
 
         float tXUpdated = t.position.x;
 
         if (rMiddleR == 0) //  Dark
         {
-            cG = PoolManager.Pools["GameStuff"].Spawn(smokePuffD.transform, new Vector3(tXUpdated + 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
+            puff = PoolManager.Pools["GameStuff"].Spawn(smokePuffD.transform, new Vector3(tXUpdated + 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
         else if (rMiddleR == 1) //  Medium
         {
-            cG = PoolManager.Pools["GameStuff"].Spawn(smokePuffM.transform, new Vector3(tXUpdated + 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
+            puff = PoolManager.Pools["GameStuff"].Spawn(smokePuffM.transform, new Vector3(tXUpdated + 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
         else //  Light
         {
-            cG = PoolManager.Pools["GameStuff"].Spawn(smokePuffL.transform, new Vector3(tXUpdated + 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
+            puff = PoolManager.Pools["GameStuff"].Spawn(smokePuffL.transform, new Vector3(tXUpdated + 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
 
-        SmokePuff cGS = cG.gameObject.GetComponent<SmokePuff>();
+        SmokePuff puffScript = puff.gameObject.GetComponent<SmokePuff>();
 
         // The two inner puffs are given a scale range of 1 to 2.
-        cGS.minScale = 1;
-        cGS.maxScale = 2;
+        puffScript.minScale = 1;
+        puffScript.maxScale = 2;
 
         if (rMiddleL == 0) //  Dark
         {
-            cG = PoolManager.Pools["GameStuff"].Spawn(smokePuffD.transform, new Vector3(t.position.x - 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
+            puff = PoolManager.Pools["GameStuff"].Spawn(smokePuffD.transform, new Vector3(t.position.x - 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
         else if (rMiddleL == 1) //  Medium
         {
-            cG = PoolManager.Pools["GameStuff"].Spawn(smokePuffM.transform, new Vector3(t.position.x - 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
+            puff = PoolManager.Pools["GameStuff"].Spawn(smokePuffM.transform, new Vector3(t.position.x - 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
         else //  Light
         {
-            cG = PoolManager.Pools["GameStuff"].Spawn(smokePuffL.transform, new Vector3(t.position.x - 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
+            puff = PoolManager.Pools["GameStuff"].Spawn(smokePuffL.transform, new Vector3(t.position.x - 0.1f, -0.8f, -0.2f), Quaternion.Euler(0f, 0f, Random.Range(0, 360)));
         }
 
-        cGS = cG.gameObject.GetComponent<SmokePuff>();
+        puffScript = puff.gameObject.GetComponent<SmokePuff>();
 
-        cGS.minScale = 1;
-        cGS.maxScale = 2;
+        puffScript.minScale = 1;
+        puffScript.maxScale = 2;
 
         beenHit = true;
 
