@@ -31,7 +31,7 @@ public class Airplane : MonoBehaviour {
 	AudioClip[] sheeps;
 	AudioClip[] randSound;
 	AudioClip randomSound;
-	AudioClip randomSound2;
+	AudioClip towerHitSound;
 	AudioClip randSheep;
 	AudioClip rSheep;
 	
@@ -119,7 +119,7 @@ public class Airplane : MonoBehaviour {
 		randReset[2] = bombReset3;
 		randReset[3] = bombReset4;
 		
-		randomSound2 = towerHits[Random.Range(0, towerHits.Length)];
+		towerHitSound = towerHits[Random.Range(0, towerHits.Length)];
 		
 		aud.Stop();
 		StartCoroutine(Name());
@@ -249,9 +249,9 @@ public class Airplane : MonoBehaviour {
 			if(touched==false) {
 				if(justTouched==false) {
 					justTouched = true;
-					towerHitAud.clip = randomSound2;
+					towerHitAud.clip = towerHitSound;
 					towerHitAud.Play();
-					StartCoroutine(TouchPlane(randomSound2.length));
+					StartCoroutine(TouchPlane(towerHitSound.length));
 					StartCoroutine(Nose());
 				}
 			} else {
@@ -390,7 +390,7 @@ public class Airplane : MonoBehaviour {
 	}
 	
 	 IEnumerator TouchPlane (float l) {
-		yield return new WaitForSeconds(randomSound2.length + 0.3f);
+		yield return new WaitForSeconds(towerHitSound.length + 0.3f);
 		justTouched = false;
 	}
 }

@@ -201,17 +201,17 @@ public class HeavyBombController : MonoBehaviour
 
 		// Fisher-Yates shuffle: each slot swaps with a random slot at or after it (Random.Range
 		// with ints excludes the max), so strikes hit in random order.
-		int _t = 0;
+		int _i = 0;
 		
-		while (_t < _targets.Count)
+		while (_i < _targets.Count)
 		{
-			GameObject _newTemp = _targets[_t];
+			GameObject _swap = _targets[_i];
 			
-			int _rT = Random.Range(_t,_targets.Count)	;
-			_targets[_t] = _targets[_rT];
-			_targets[_rT] = _newTemp;
+			int _j = Random.Range(_i,_targets.Count)	;
+			_targets[_i] = _targets[_j];
+			_targets[_j] = _swap;
 			
-			_t = _t + 1;
+			_i = _i + 1;
 		}
 
 		switch (bomb)
@@ -234,30 +234,30 @@ public class HeavyBombController : MonoBehaviour
 
 		// Targets destroyed during the wait stay in the list; Unity's overloaded null check makes
 		// a destroyed entry's transform access throw.
-		foreach (GameObject _t1 in _targets)
+		foreach (GameObject _target in _targets)
 		{
 			Transform _bombInstance;
 			switch (bomb)
 			{
 			case 1:
-				_bombInstance = PoolManager.Pools["GameStuff"].Spawn(_skyfire, new Vector3(_t1.transform.position.x - 6.0f, _t1.transform.position.y + 5.0f, _planeZ - 0.02f), Quaternion.Euler(0,0,Random.Range(-20,20)));
+				_bombInstance = PoolManager.Pools["GameStuff"].Spawn(_skyfire, new Vector3(_target.transform.position.x - 6.0f, _target.transform.position.y + 5.0f, _planeZ - 0.02f), Quaternion.Euler(0,0,Random.Range(-20,20)));
 				Skyfire _skyfireScript = _bombInstance.GetComponent<Skyfire>();
-				_skyfireScript._target = _t1.transform;
+				_skyfireScript._target = _target.transform;
 				_skyfireScript._targetType = 1;
 				yield return new WaitForSeconds(0.4f);
 				break;
 			case 2:
-				_bombInstance = PoolManager.Pools["GameStuff"].Spawn(_thunderbuster, new Vector3(_t1.transform.position.x, _t1.transform.position.y + 5.0f, _planeZ - 0.02f), Quaternion.identity);
+				_bombInstance = PoolManager.Pools["GameStuff"].Spawn(_thunderbuster, new Vector3(_target.transform.position.x, _target.transform.position.y + 5.0f, _planeZ - 0.02f), Quaternion.identity);
 				Thunderbuster _thunderScript = _bombInstance.GetComponent<Thunderbuster>();
-				_thunderScript._target = _t1.transform;
+				_thunderScript._target = _target.transform;
 				_thunderScript._targetType = 1;
 				yield return new WaitForSeconds(0.4f);
 				break;
 			case 3:
 				Transform _randomSheep = _sheepBarrage[Random.Range(0,_sheepBarrage.Length)];
-				_bombInstance = PoolManager.Pools["GameStuff"].Spawn(_randomSheep, new Vector3(_t1.transform.position.x - 16.0f, -0.72f, _planeZ - 0.02f), Quaternion.identity);
+				_bombInstance = PoolManager.Pools["GameStuff"].Spawn(_randomSheep, new Vector3(_target.transform.position.x - 16.0f, -0.72f, _planeZ - 0.02f), Quaternion.identity);
 				SheepBarrage _sheepScript = _bombInstance.GetComponent<SheepBarrage>();
-				_sheepScript._target = _t1.transform;
+				_sheepScript._target = _target.transform;
 				_sheepScript._targetType = 1;
 				// Only the first sheep ever fired by this controller gets slow motion, since the
 				// flag is never cleared; it also waits longer, 0.6 s instead of 0.4 s.
